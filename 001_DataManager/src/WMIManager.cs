@@ -10,7 +10,7 @@ namespace DataManager
   /// <summary>
   /// Opens WMI connections, builds WMI queries and collects host data.
   /// </summary>
-  public class WMIManager
+  public class WmiManager
   {
     #region "Variable decleration"
     private Hashtable columnlist = new Hashtable();
