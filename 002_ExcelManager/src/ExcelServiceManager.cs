@@ -359,5 +359,35 @@ namespace ExcelManager
                 }
             }
         }
+        public static System.Data.DataTable GetDataFromExcel(string sqlSelect)
+        {
+            try
+            {
+                System.Data.DataTable dt = new System.Data.DataTable();
+                dt.Locale = CultureInfo.InvariantCulture;
+                // This is the string set by GetExcelSheetNames, as for GetColumnNamesFromExcel.
+                string connectionString = Global.ExcelConnString;
+                excelAdapter = new OleDbDataAdapter(sqlSelect, connectionString);
+                excelAdapter.Fill(dt);
+                return dt;
+            }
+            #region Exception Handling
+            catch (RackException rex)
+            {
+                throw new RackException("Get Excel Data", rex.InnerException);
+            }
+            catch (Exception ex)
+            {
+                throw new RackException("Get Excel Data", ex.InnerException);
+            }
+            #endregion
+            finally
+            {
+                if (excelAdapter != null)
+                {
+                    excelAdapter.Dispose();
+                }
+            }
+        }
     }
 }
