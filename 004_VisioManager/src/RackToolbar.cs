@@ -31,6 +31,42 @@ namespace VisioManager
         }
         
         /// <summary>
+        /// Builds the add-in's toolbar and joins the button handlers. A toolbar left by another drawing is replaced,
+        /// so the buttons act on the drawing opened last.
+        /// </summary>
+        internal void CreateToolbar()
+        {
+            _visioCmdBars = (CommandBars)Global.VisioApp.CommandBars;
+            toolbarName = Global.GetResourceString("RackServerToolbar_Name");
+            foreach (CommandBar commandBar in _visioCmdBars)
+            {
+                if (commandBar.Name == toolbarName)
+                {
+                    commandBar.Delete();
+                    break;
+                }
+            }
+            _rackCmdBar = _visioCmdBars.Add(toolbarName, MsoBarPosition.msoBarTop, false, true);
+            btnConfigure = AddButton("Command_Configure");
+            btnConfigure.Click += new _CommandBarButtonEvents_ClickEventHandler(btnConfigure_Click);
+            btnImportData = AddButton("Command_ImportData");
+            btnImportData.Click += new _CommandBarButtonEvents_ClickEventHandler(btnImportData_Click);
+            btnAnalyze = AddButton("Command_Analyze");
+            btnAnalyze.Click += new _CommandBarButtonEvents_ClickEventHandler(btnAnalyze_Click);
+            btnVirtualize = AddButton("Command_Virtualize");
+            btnVirtualize.Click += new _CommandBarButtonEvents_ClickEventHandler(btnVirtualize_Click);
+            _rackCmdBar.Visible = true;
+        }
+
+        private CommandBarButton AddButton(string captionKey)
+        {
+            CommandBarButton button = (CommandBarButton)_rackCmdBar.Controls.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
+            button.Caption = Global.GetResourceString(captionKey);
+            button.Style = MsoButtonStyle.msoButtonCaption;
+            return button;
+        }
+
+        /// <summary>
         /// Not wrapped in try/catch, so a failure here is not turned into the message box the other
         /// buttons show.
         /// </summary>
