@@ -975,6 +975,8 @@ namespace VisioManager
                             statusDlg.UpdateStatus(string.Empty);
                             statusDlg.UpdateStatus(Global.GetResourceString("StatusAnalyzeAbort"));
                         }
+                        // Cleared before the abort, so the worker ending does not add its own closing line.
+                        analysisOn = false;
                         if (_AnalyzeThread != null)
                         {
                             _AnalyzeThread.Abort();
