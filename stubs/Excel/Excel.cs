@@ -193,7 +193,6 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Cells[row, column]: setting it stores the cell's value.</summary>
         public object this[object RowIndex, object ColumnIndex]
         {
-            get { object value; sheet.Values.TryGetValue(Tuple.Create((int)RowIndex, (int)ColumnIndex), out value); return value; }
             set { sheet.Values[Tuple.Create((int)RowIndex, (int)ColumnIndex)] = value; }
         }
 

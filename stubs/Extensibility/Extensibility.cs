@@ -5,20 +5,11 @@ namespace Extensibility
 {
     public enum ext_ConnectMode
     {
-        ext_cm_AfterStartup = 0,
-        ext_cm_Startup = 1,
-        ext_cm_External = 2,
-        ext_cm_CommandLine = 3,
-        ext_cm_Solution = 4,
-        ext_cm_UISetup = 5
+        ext_cm_Startup = 1
     }
 
     public enum ext_DisconnectMode
     {
-        ext_dm_HostShutdown = 0,
-        ext_dm_UserClosed = 1,
-        ext_dm_UISetupComplete = 2,
-        ext_dm_SolutionClosed = 3
     }
 
     public interface IDTExtensibility2

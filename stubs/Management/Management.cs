@@ -12,9 +12,9 @@ namespace System.Management
     using System.Text.RegularExpressions;
     using System.Threading;
 
-    public enum ImpersonationLevel { Default = 0, Anonymous = 1, Identify = 2, Impersonate = 3, Delegate = 4 }
+    public enum ImpersonationLevel { Impersonate = 3 }
 
-    public enum AuthenticationLevel { Default = 0, None = 1, Connect = 2, Call = 3, Packet = 4, PacketIntegrity = 5, PacketPrivacy = 6, Unchanged = -1 }
+    public enum AuthenticationLevel { Default = 0 }
 
     public class ConnectionOptions
     {
@@ -41,9 +41,7 @@ namespace System.Management
             Options = options ?? new ConnectionOptions();
         }
 
-        public ConnectionOptions Options { get; set; }
-
-        public bool IsConnected { get; private set; }
+        public ConnectionOptions Options { get; }
 
         /// <summary>Connects when the path names this machine; any other host is unreachable.</summary>
         public void Connect()
@@ -56,7 +54,6 @@ namespace System.Management
             {
                 throw new COMException("The RPC server is unavailable. (Exception from HRESULT: 0x800706BA)", unchecked((int)0x800706BA));
             }
-            IsConnected = true;
         }
     }
 
@@ -67,7 +64,7 @@ namespace System.Management
             QueryString = queryString;
         }
 
-        public string QueryString { get; set; }
+        public string QueryString { get; }
     }
 
     public class PropertyData
@@ -90,8 +87,6 @@ namespace System.Management
         {
             this.items = items;
         }
-
-        public int Count { get { return items.Count; } }
 
         public IEnumerator GetEnumerator()
         {
@@ -123,8 +118,6 @@ namespace System.Management
             this.items = items;
         }
 
-        public int Count { get { return items.Count; } }
-
         public IEnumerator GetEnumerator()
         {
             return items.GetEnumerator();
@@ -133,22 +126,16 @@ namespace System.Management
 
     public class ManagementObjectSearcher
     {
-        private readonly ManagementScope scope;
         private readonly ObjectQuery query;
 
         public ManagementObjectSearcher(ManagementScope scope, ObjectQuery query)
         {
-            this.scope = scope;
             this.query = query;
         }
 
         /// <summary>Runs a WQL query of the form "Select a , b from Class [where X = 'y']" on this machine.</summary>
         public ManagementObjectCollection Get()
         {
-            if (!scope.IsConnected)
-            {
-                scope.Connect();
-            }
             Match m = Regex.Match(query.QueryString, @"^\s*select\s+(.+?)\s+from\s+(\w+)\s*(?:where\s+(\w+)\s*=\s*'?([^']*?)'?\s*)?$", RegexOptions.IgnoreCase);
             if (!m.Success)
             {

@@ -8,25 +8,11 @@ namespace Microsoft.Office.Core
 {
     public enum MsoBarPosition
     {
-        msoBarLeft = 0,
-        msoBarTop = 1,
-        msoBarRight = 2,
-        msoBarBottom = 3,
-        msoBarFloating = 4,
-        msoBarPopup = 5,
-        msoBarMenuBar = 6
-    }
-
-    public enum MsoBarType
-    {
-        msoBarTypeNormal = 0,
-        msoBarTypeMenuBar = 1,
-        msoBarTypePopup = 2
+        msoBarTop = 1
     }
 
     public enum MsoControlType
     {
-        msoControlCustom = 0,
         msoControlButton = 1,
         msoControlPopup = 10
     }
@@ -34,16 +20,12 @@ namespace Microsoft.Office.Core
     public enum MsoButtonState
     {
         msoButtonUp = 0,
-        msoButtonDown = -1,
-        msoButtonMixed = 2
+        msoButtonDown = -1
     }
 
     public enum MsoButtonStyle
     {
-        msoButtonAutomatic = 0,
-        msoButtonIcon = 1,
-        msoButtonCaption = 2,
-        msoButtonIconAndCaption = 3
+        msoButtonCaption = 2
     }
 
     public delegate void _CommandBarButtonEvents_ClickEventHandler(CommandBarButton Ctrl, ref bool CancelDefault);
@@ -54,18 +36,11 @@ namespace Microsoft.Office.Core
 
         public CommandBars()
         {
-            CommandBar menuBar = Add("Menu Bar", MsoBarPosition.msoBarTop, true, false);
-            menuBar.Type = MsoBarType.msoBarTypeMenuBar;
-            menuBar.Visible = true;
-        }
-
-        public int Count
-        {
-            get { return bars.Count; }
+            Add("Menu Bar", MsoBarPosition.msoBarTop, true, false);
         }
 
         /// <summary>
-        /// A bar by its 1-based index or its name; a missing one throws ArgumentException as Office does.
+        /// A bar by its name; a missing one throws ArgumentException as Office does.
         /// </summary>
         public CommandBar this[object Index]
         {
@@ -73,8 +48,7 @@ namespace Microsoft.Office.Core
             {
                 foreach (CommandBar bar in bars)
                 {
-                    if ((Index is string && string.Equals(bar.Name, (string)Index, StringComparison.OrdinalIgnoreCase)) ||
-                        (!(Index is string) && bar.Index == Convert.ToInt32(Index)))
+                    if (string.Equals(bar.Name, (string)Index, StringComparison.OrdinalIgnoreCase))
                     {
                         return bar;
                     }
@@ -83,13 +57,9 @@ namespace Microsoft.Office.Core
             }
         }
 
-        public CommandBar Add(object Name = null, object Position = null, object MenuBar = null, object Temporary = null)
+        public CommandBar Add(object Name, object Position, object MenuBar, object Temporary)
         {
-            CommandBar bar = new CommandBar(this, Name as string ?? "Custom " + (bars.Count + 1));
-            if (Position is MsoBarPosition)
-            {
-                bar.Position = (MsoBarPosition)Position;
-            }
+            CommandBar bar = new CommandBar(this, Name as string);
             bars.Add(bar);
             return bar;
         }
@@ -97,11 +67,6 @@ namespace Microsoft.Office.Core
         internal void Remove(CommandBar bar)
         {
             bars.Remove(bar);
-        }
-
-        internal int IndexOf(CommandBar bar)
-        {
-            return bars.IndexOf(bar) + 1;
         }
 
         public IEnumerator GetEnumerator()
@@ -118,24 +83,12 @@ namespace Microsoft.Office.Core
         {
             this.parent = parent;
             Name = name;
-            NameLocal = name;
-            Enabled = true;
-            Position = MsoBarPosition.msoBarTop;
-            Controls = new CommandBarControls(this);
+            Controls = new CommandBarControls();
         }
 
-        public string Name { get; set; }
-        public string NameLocal { get; set; }
+        public string Name { get; }
         public bool Visible { get; set; }
-        public bool Enabled { get; set; }
-        public MsoBarPosition Position { get; set; }
-        public MsoBarType Type { get; internal set; }
         public CommandBarControls Controls { get; private set; }
-
-        public int Index
-        {
-            get { return parent.IndexOf(this); }
-        }
 
         public void Delete()
         {
@@ -147,75 +100,22 @@ namespace Microsoft.Office.Core
     {
         private readonly List<CommandBarControl> controls = new List<CommandBarControl>();
 
-        internal CommandBarControls(object parent)
-        {
-            Parent = parent;
-        }
-
         /// <summary>
-        /// The CommandBar or CommandBarPopup these controls belong to.
+        /// Adds a button (msoControlButton, the default) or a pop-up menu (msoControlPopup) at the end.
         /// </summary>
-        public object Parent { get; private set; }
-
-        public int Count
-        {
-            get { return controls.Count; }
-        }
-
-        /// <summary>
-        /// A control by its 1-based index or its caption; a missing one throws ArgumentException.
-        /// </summary>
-        public CommandBarControl this[object Index]
-        {
-            get
-            {
-                foreach (CommandBarControl control in controls)
-                {
-                    if ((Index is string && string.Equals(control.Caption, (string)Index, StringComparison.OrdinalIgnoreCase)) ||
-                        (!(Index is string) && control.Index == Convert.ToInt32(Index)))
-                    {
-                        return control;
-                    }
-                }
-                throw new ArgumentException("Value does not fall within the expected range.");
-            }
-        }
-
-        /// <summary>
-        /// Adds a button (msoControlButton, the default) or a pop-up menu (msoControlPopup), at the end
-        /// or before the 1-based position given as Before.
-        /// </summary>
-        public CommandBarControl Add(object Type = null, object Id = null, object Parameter = null, object Before = null, object Temporary = null)
+        public CommandBarControl Add(object Type, object Id, object Parameter, object Before, object Temporary)
         {
             CommandBarControl control;
             if (Type is MsoControlType && (MsoControlType)Type == MsoControlType.msoControlPopup)
             {
-                control = new CommandBarPopup(this);
+                control = new CommandBarPopup();
             }
             else
             {
-                control = new CommandBarButton(this);
+                control = new CommandBarButton();
             }
-            control.Parameter = Parameter as string;
-            if (Before is int && (int)Before >= 1 && (int)Before <= controls.Count)
-            {
-                controls.Insert((int)Before - 1, control);
-            }
-            else
-            {
-                controls.Add(control);
-            }
+            controls.Add(control);
             return control;
-        }
-
-        internal void Remove(CommandBarControl control)
-        {
-            controls.Remove(control);
-        }
-
-        internal int IndexOf(CommandBarControl control)
-        {
-            return controls.IndexOf(control) + 1;
         }
 
         public IEnumerator GetEnumerator()
@@ -226,41 +126,14 @@ namespace Microsoft.Office.Core
 
     public abstract class CommandBarControl
     {
-        private readonly CommandBarControls owner;
-
-        internal CommandBarControl(CommandBarControls owner)
+        internal CommandBarControl()
         {
-            this.owner = owner;
-            Visible = true;
-            Enabled = true;
             Caption = string.Empty;
             Tag = string.Empty;
         }
 
         public string Caption { get; set; }
         public string Tag { get; set; }
-        public string Parameter { get; set; }
-        public bool Visible { get; set; }
-        public bool Enabled { get; set; }
-        public abstract MsoControlType Type { get; }
-
-        /// <summary>
-        /// The CommandBar or CommandBarPopup holding this control.
-        /// </summary>
-        public object Parent
-        {
-            get { return owner.Parent; }
-        }
-
-        public int Index
-        {
-            get { return owner.IndexOf(this); }
-        }
-
-        public void Delete(object Temporary = null)
-        {
-            owner.Remove(this);
-        }
 
         /// <summary>
         /// Does what a click on the control does.
@@ -270,8 +143,7 @@ namespace Microsoft.Office.Core
 
     public class CommandBarButton : CommandBarControl
     {
-        internal CommandBarButton(CommandBarControls owner)
-            : base(owner)
+        internal CommandBarButton()
         {
             State = MsoButtonState.msoButtonUp;
         }
@@ -280,20 +152,14 @@ namespace Microsoft.Office.Core
 
         public MsoButtonState State { get; set; }
         public MsoButtonStyle Style { get; set; }
-        public int FaceId { get; set; }
-
-        public override MsoControlType Type
-        {
-            get { return MsoControlType.msoControlButton; }
-        }
 
         /// <summary>
-        /// Raises Click, as a click on an enabled button does.
+        /// Raises Click, as a click on the button does.
         /// </summary>
         public override void Execute()
         {
             bool cancelDefault = false;
-            if (Enabled && Click != null)
+            if (Click != null)
             {
                 Click(this, ref cancelDefault);
             }
@@ -302,18 +168,12 @@ namespace Microsoft.Office.Core
 
     public class CommandBarPopup : CommandBarControl
     {
-        internal CommandBarPopup(CommandBarControls owner)
-            : base(owner)
+        internal CommandBarPopup()
         {
-            Controls = new CommandBarControls(this);
+            Controls = new CommandBarControls();
         }
 
         public CommandBarControls Controls { get; private set; }
-
-        public override MsoControlType Type
-        {
-            get { return MsoControlType.msoControlPopup; }
-        }
 
         /// <summary>
         /// Opening a pop-up menu does nothing in memory.

@@ -6,8 +6,7 @@ namespace Microsoft.EnterpriseManagement.Configuration
     {
         Uninitialized = 0,
         Success = 1,
-        Warning = 2,
-        Error = 3
+        Warning = 2
     }
 
     public class MonitoringClassProperty

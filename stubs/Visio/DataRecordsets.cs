@@ -30,11 +30,6 @@ namespace Microsoft.Office.Interop.Visio
             get { return list.Count; }
         }
 
-        public DataRecordset this[int Index]
-        {
-            get { return list[Index - 1]; }
-        }
-
         public DataRecordset get_ItemFromID(int ID)
         {
             DataRecordset recordset = list.Find(r => r.ID == ID);
@@ -96,7 +91,7 @@ namespace Microsoft.Office.Interop.Visio
 
         public Document Document { get; private set; }
         public int ID { get; private set; }
-        public string Name { get; set; }
+        public string Name { get; }
 
         public DataColumns DataColumns
         {
@@ -291,7 +286,7 @@ namespace Microsoft.Office.Interop.Visio
         }
     }
 
-    public class DataColumns : IEnumerable
+    public class DataColumns
     {
         private readonly List<DataColumn> list = new List<DataColumn>();
 
@@ -303,13 +298,8 @@ namespace Microsoft.Office.Interop.Visio
             }
         }
 
-        public int Count
-        {
-            get { return list.Count; }
-        }
-
         /// <summary>
-        /// A column by name or 1-based index; a missing one throws COMException.
+        /// A column by name; a missing one throws COMException.
         /// </summary>
         public DataColumn this[object NameOrIndex]
         {
@@ -317,18 +307,13 @@ namespace Microsoft.Office.Interop.Visio
             {
                 foreach (DataColumn column in list)
                 {
-                    if (NameOrIndex is string ? string.Equals(column.Name, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase) : list.IndexOf(column) + 1 == Convert.ToInt32(NameOrIndex))
+                    if (string.Equals(column.Name, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase))
                     {
                         return column;
                     }
                 }
                 throw new COMException("Invalid data column identifier.");
             }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return list.ToArray().GetEnumerator();
         }
     }
 
@@ -337,10 +322,8 @@ namespace Microsoft.Office.Interop.Visio
         internal DataColumn(string name)
         {
             Name = name;
-            DisplayName = name;
         }
 
         public string Name { get; private set; }
-        public string DisplayName { get; set; }
     }
 }

@@ -20,13 +20,8 @@ namespace Microsoft.Office.Interop.Visio
 
         public Application Application { get; private set; }
 
-        public short Count
-        {
-            get { return (short)list.Count; }
-        }
-
         /// <summary>
-        /// A document by 1-based index, Name or FullName; a missing one throws COMException.
+        /// A document by 1-based index or FullName; a missing one throws COMException.
         /// </summary>
         public Document this[object NameOrIndex]
         {
@@ -35,7 +30,7 @@ namespace Microsoft.Office.Interop.Visio
                 foreach (Document doc in list)
                 {
                     if (NameOrIndex is string
-                        ? string.Equals(doc.Name, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase) || string.Equals(doc.FullName, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase)
+                        ? string.Equals(doc.FullName, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase)
                         : doc.Index == Convert.ToInt32(NameOrIndex))
                     {
                         return doc;
@@ -76,14 +71,9 @@ namespace Microsoft.Office.Interop.Visio
             return doc;
         }
 
-        public Document Open(string FileName)
-        {
-            return OpenEx(FileName, 0);
-        }
-
         /// <summary>
         /// Opens a drawing, template (.vtx) or stencil (.vsx); a drawing or template gets an active window
-        /// (unless visOpenHidden) and its stencils. Raises DocumentOpened. An open file is returned as it is.
+        /// and its stencils. Raises DocumentOpened. An open file is returned as it is.
         /// </summary>
         public Document OpenEx(string FileName, short Flags)
         {
@@ -107,10 +97,7 @@ namespace Microsoft.Office.Interop.Visio
             if (type != VisDocumentTypes.visTypeStencil)
             {
                 OpenStencils(doc);
-                if ((Flags & (short)VisOpenSaveArgs.visOpenHidden) == 0)
-                {
-                    Application.Windows.AddDrawingWindow(doc);
-                }
+                Application.Windows.AddDrawingWindow(doc);
             }
             Application.OnDocumentOpened(doc);
             return doc;
@@ -122,7 +109,7 @@ namespace Microsoft.Office.Interop.Visio
             {
                 if (File.Exists(stencil))
                 {
-                    OpenEx(stencil, (short)(VisOpenSaveArgs.visOpenDocked | VisOpenSaveArgs.visOpenRO));
+                    OpenEx(stencil, 0);
                 }
             }
         }
@@ -186,11 +173,6 @@ namespace Microsoft.Office.Interop.Visio
         public short Index
         {
             get { return (short)(Application.Documents.list.IndexOf(this) + 1); }
-        }
-
-        public void Save()
-        {
-            SaveAs(FullName);
         }
 
         /// <summary>

@@ -14,7 +14,6 @@ namespace Microsoft.Office.Interop.Visio
 
     public enum VisRowIndices
     {
-        visRowFirst = 0,
         visRowXFormOut = 1,
         visRowXForm1D = 4
     }
@@ -25,15 +24,11 @@ namespace Microsoft.Office.Interop.Visio
         visXFormPinY = 1,
         visXFormWidth = 2,
         visXFormHeight = 3,
-        visXFormLocPinX = 4,
-        visXFormLocPinY = 5,
-        visXFormAngle = 6,
         vis1DBeginX = 0,
         vis1DBeginY = 1,
         vis1DEndX = 2,
         vis1DEndY = 3,
         visX = 0,
-        visY = 1,
         visActionMenu = 0,
         visActionAction = 3,
         visCharacterStyle = 2,
@@ -42,15 +37,11 @@ namespace Microsoft.Office.Interop.Visio
 
     public enum VisCellVals
     {
-        visBold = 1,
-        visItalic = 2,
-        visUnderLine = 4
+        visBold = 1
     }
 
     public enum VisUnitCodes
     {
-        visNumber = 32,
-        visInches = 65,
         visNoCast = 252
     }
 
@@ -64,68 +55,36 @@ namespace Microsoft.Office.Interop.Visio
     public enum VisWinTypes
     {
         visDrawing = 1,
-        visStencil = 2,
         visAnchorBarBuiltIn = 6,
-        visDockedStencilBuiltIn = 7,
         visAnchorBarAddon = 10
     }
 
     public enum VisWinIDs
     {
-        visWinIDCustProp = 1658,
         visWinIDExternalData = 2044
     }
 
     public enum VisMeasurementSystem
     {
         visMSDefault = 0,
-        visMSMetric = 1,
         visMSUS = 2
     }
 
     public enum VisExistsFlags
     {
-        visExistsAnywhere = 0,
-        visExistsLocally = 1
-    }
-
-    public enum VisOpenSaveArgs
-    {
-        visOpenCopy = 1,
-        visOpenRO = 2,
-        visOpenDocked = 4,
-        visOpenDontList = 8,
-        visOpenMinimized = 16,
-        visOpenRW = 32,
-        visOpenHidden = 64,
-        visOpenMacrosDisabled = 128,
-        visOpenNoWorkspace = 256
+        visExistsAnywhere = 0
     }
 
     public enum VisWindowStates
     {
-        visWSNone = 0,
-        visWSDockedLeft = 0x1,
-        visWSDockedTop = 0x2,
-        visWSDockedRight = 0x4,
-        visWSDockedBottom = 0x8,
         visWSFloating = 0x10,
-        visWSAnchorLeft = 0x20,
-        visWSAnchorTop = 0x40,
         visWSAnchorRight = 0x80,
-        visWSAnchorBottom = 0x100,
-        visWSAnchorAutoHide = 0x200,
-        visWSAnchorMerged = 0x400,
         visWSVisible = 0x8000000
     }
 
     public enum VisSelectArgs
     {
-        visDeselect = 1,
-        visSelect = 2,
-        visSubSelect = 3,
-        visSelectAll = 4,
-        visDeselectAll = 256
+        visSelect = 2
     }
 
     public delegate void EApplication_DocumentCreatedEventHandler(Document doc);

@@ -20,11 +20,6 @@ namespace Microsoft.Office.Interop.Visio
 
         public Document Document { get; private set; }
 
-        public Application Application
-        {
-            get { return Document.Application; }
-        }
-
         public short Count
         {
             get { return (short)list.Count; }
@@ -85,14 +80,14 @@ namespace Microsoft.Office.Interop.Visio
         {
             Document = doc;
             ID = id;
-            Shapes = new Shapes(this);
+            Shapes = new Shapes();
             PageSheet = new Shape(doc, null);
             PageSheet.SetCell("PageWidth", "8.5 in");
             PageSheet.SetCell("PageHeight", "11 in");
         }
 
         public Document Document { get; private set; }
-        public int ID { get; internal set; }
+        public int ID { get; }
         public string Name { get; set; }
         public Shapes Shapes { get; private set; }
         public Shape PageSheet { get; private set; }
@@ -228,20 +223,13 @@ namespace Microsoft.Office.Interop.Visio
     {
         internal readonly List<Shape> list = new List<Shape>();
 
-        internal Shapes(Page page)
-        {
-            ContainingPage = page;
-        }
-
-        public Page ContainingPage { get; private set; }
-
         public short Count
         {
             get { return (short)list.Count; }
         }
 
         /// <summary>
-        /// A shape by 1-based index or name; a missing one throws COMException.
+        /// A shape by name; a missing one throws COMException.
         /// </summary>
         public Shape this[object NameOrIndex]
         {
@@ -249,18 +237,13 @@ namespace Microsoft.Office.Interop.Visio
             {
                 foreach (Shape shape in list)
                 {
-                    if (NameOrIndex is string ? string.Equals(shape.Name, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase) : list.IndexOf(shape) + 1 == Convert.ToInt32(NameOrIndex))
+                    if (string.Equals(shape.Name, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase))
                     {
                         return shape;
                     }
                 }
                 throw new COMException("Invalid shape identifier.");
             }
-        }
-
-        public Shape get_ItemU(object NameOrIndex)
-        {
-            return this[NameOrIndex];
         }
 
         public Shape get_ItemFromID(int ID)
@@ -311,16 +294,6 @@ namespace Microsoft.Office.Interop.Visio
         internal Connects(List<Connect> connects)
         {
             list = connects.ToArray();
-        }
-
-        public short Count
-        {
-            get { return (short)list.Length; }
-        }
-
-        public Connect this[short Index]
-        {
-            get { return list[Index - 1]; }
         }
 
         public IEnumerator GetEnumerator()

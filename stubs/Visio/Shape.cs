@@ -2,7 +2,6 @@
 // a shape (also a page's or document's sheet) is a set of named cells holding formulas: XForm, XForm1D,
 // line, fill and character cells, and the rows of the User, Prop, Actions and Connections sections.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -87,11 +86,6 @@ namespace Microsoft.Office.Interop.Visio
             return (short)(Find(localeIndependentCellName) != null ? -1 : 0);
         }
 
-        public short get_CellExists(string localeSpecificCellName, short fExistsLocally)
-        {
-            return get_CellExistsU(localeSpecificCellName, fExistsLocally);
-        }
-
         /// <summary>
         /// A cell by section, row and cell index: the XForm and XForm1D rows of the object section,
         /// character size and style of row 0, and any cell of the User, Prop, Actions and Connections rows.
@@ -129,11 +123,6 @@ namespace Microsoft.Office.Interop.Visio
         public short get_RowCount(short Section)
         {
             return (short)rows.FindAll(r => r.Section == Section).Count;
-        }
-
-        public short get_RowsCellCount(short Section, short Row)
-        {
-            return (short)rows.FindAll(r => r.Section == Section)[Row].Cells.Count;
         }
 
         public short get_SectionExists(short Section, short fExistsLocally)
@@ -425,12 +414,6 @@ namespace Microsoft.Office.Interop.Visio
             }
         }
 
-        public string Formula
-        {
-            get { return FormulaU; }
-            set { FormulaU = value; }
-        }
-
         /// <summary>
         /// The value in inches (internal units): a number with an optional unit, TRUE/FALSE, or 0 for text.
         /// Other formulas are not evaluated by the stand-in and throw COMException.
@@ -531,7 +514,7 @@ namespace Microsoft.Office.Interop.Visio
         }
     }
 
-    public class Masters : IEnumerable
+    public class Masters
     {
         internal readonly List<Master> list = new List<Master>();
 
@@ -542,13 +525,8 @@ namespace Microsoft.Office.Interop.Visio
 
         public Document Document { get; private set; }
 
-        public short Count
-        {
-            get { return (short)list.Count; }
-        }
-
         /// <summary>
-        /// A master by 1-based index or name; a missing one throws COMException.
+        /// A master by name; a missing one throws COMException.
         /// </summary>
         public Master this[object NameOrIndex]
         {
@@ -556,7 +534,7 @@ namespace Microsoft.Office.Interop.Visio
             {
                 foreach (Master master in list)
                 {
-                    if (NameOrIndex is string ? string.Equals(master.NameU, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase) : list.IndexOf(master) + 1 == Convert.ToInt32(NameOrIndex))
+                    if (string.Equals(master.NameU, (string)NameOrIndex, StringComparison.OrdinalIgnoreCase))
                     {
                         return master;
                     }
@@ -587,11 +565,6 @@ namespace Microsoft.Office.Interop.Visio
             }
             return local;
         }
-
-        public IEnumerator GetEnumerator()
-        {
-            return list.ToArray().GetEnumerator();
-        }
     }
 
     public class Master
@@ -608,12 +581,6 @@ namespace Microsoft.Office.Interop.Visio
 
         public Document Document { get; private set; }
         public int ID { get; private set; }
-        public string NameU { get; set; }
-
-        public string Name
-        {
-            get { return NameU; }
-            set { NameU = value; }
-        }
+        public string NameU { get; }
     }
 }

@@ -23,28 +23,6 @@ namespace Microsoft.Office.Interop.Visio
             this.parent = parent;
         }
 
-        public Application Application
-        {
-            get { return app; }
-        }
-
-        public short Count
-        {
-            get { return (short)list.Count; }
-        }
-
-        public Window this[short Index]
-        {
-            get
-            {
-                if (Index < 1 || Index > list.Count)
-                {
-                    throw new COMException("Invalid window index.");
-                }
-                return list[Index - 1];
-            }
-        }
-
         public Window get_ItemFromID(int nID)
         {
             Window win = list.Find(w => w.ID == nID);
@@ -60,7 +38,7 @@ namespace Microsoft.Office.Interop.Visio
         /// </summary>
         public Window Add(ref object bstrCaption, ref object nFlags, ref object nType, ref object nLeft, ref object nTop, ref object nWidth, ref object nHeight, ref object bstrMergeID, ref object bstrMergeClass, ref object nMergePosition)
         {
-            Window win = new Window(app, (short)VisWinTypes.visAnchorBarAddon, nextID++, parent == null ? null : parent.Document, parent);
+            Window win = new Window(app, (short)VisWinTypes.visAnchorBarAddon, nextID++, parent.Document, parent);
             int flags = nFlags == null ? 0 : Convert.ToInt32(nFlags);
             int width = nWidth is IConvertible && Convert.ToInt32(nWidth) > 0 ? Convert.ToInt32(nWidth) : 300;
             int height = nHeight is IConvertible && Convert.ToInt32(nHeight) > 0 ? Convert.ToInt32(nHeight) : 200;
@@ -133,14 +111,14 @@ namespace Microsoft.Office.Interop.Visio
         public Windows Windows { get; private set; }
 
         /// <summary>
-        /// The page shown; setting it (a Page or a page name) shows that page and clears the selection.
+        /// The page shown; setting it shows that page and clears the selection.
         /// </summary>
         public object Page
         {
             get { return page; }
             set
             {
-                page = value is string ? Document.Pages[value] : value;
+                page = value;
                 selected.Clear();
             }
         }
@@ -182,21 +160,13 @@ namespace Microsoft.Office.Interop.Visio
         public int WindowHandle32 { get; private set; }
 
         /// <summary>
-        /// Selects (visSelect), deselects (visDeselect) a shape of the page shown; visDeselectAll first
-        /// clears the selection.
+        /// Selects (visSelect) a shape of the page shown.
         /// </summary>
         public void Select(object SheetObject, short SelectAction)
         {
             Shape shape = (Shape)SheetObject;
-            if ((SelectAction & (short)VisSelectArgs.visDeselectAll) != 0)
-            {
-                selected.Clear();
-            }
             selected.Remove(shape);
-            if ((SelectAction & 3) == (short)VisSelectArgs.visSelect)
-            {
-                selected.Add(shape);
-            }
+            selected.Add(shape);
         }
 
         public void SelectAll()
@@ -215,29 +185,17 @@ namespace Microsoft.Office.Interop.Visio
 
         public void Activate()
         {
-            if (Type == (short)VisWinTypes.visDrawing)
-            {
-                Application.ActiveWindow = this;
-            }
-            else
-            {
-                Visible = true;
-            }
+            Application.ActiveWindow = this;
         }
 
         /// <summary>
-        /// Closing a drawing window closes its document; an add-on window raises BeforeWindowClosed and goes.
+        /// Closing an add-on window raises BeforeWindowClosed; the window goes.
         /// </summary>
         public void Close()
         {
-            if (Type == (short)VisWinTypes.visDrawing)
-            {
-                Document.Close();
-                return;
-            }
             Application.Raise(BeforeWindowClosed, this);
             Visible = false;
-            (parent == null ? Application.Windows : parent.Windows).list.Remove(this);
+            parent.Windows.list.Remove(this);
         }
 
         internal void CreateForm(string text, int width, int height, bool show)
@@ -283,11 +241,6 @@ namespace Microsoft.Office.Interop.Visio
         public int Count
         {
             get { return shapes.Length; }
-        }
-
-        public Shape this[int Index]
-        {
-            get { return shapes[Index - 1]; }
         }
 
         /// <summary>
