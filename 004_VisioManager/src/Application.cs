@@ -87,32 +87,28 @@ namespace VisioManager
 
         private static void VisioApp_DocumentCreated(Visio.Document visioDocument)
         {
-            try
-            {
-                // A drawing made from the add-in's template carries User.IsServerVirtualization; one the add-in opens
-                // itself for a diagram is wrapped while InternalDocOpen is set.
-                if (Global.InternalDocOpen || IsAddinDrawing(visioDocument))
-                {
-                    Wrap(visioDocument);
-                }
-            }
-            catch (RackException ex)
-            {
-                RackException.HandleExceptions(Global.GetResourceString("Exception_MsgBox_Caption"), Global.GetResourceString("Exception_UsrMsg"), ex.InnerException);
-            }
-            catch (Exception ex)
-            {
-                RackException.HandleExceptions(Global.GetResourceString("Exception_MsgBox_Caption"), Global.GetResourceString("Exception_UsrMsg"), ex);
-            }
+            AddDocument(visioDocument, false);
         }
 
         private static void VisioApp_DocumentOpened(Visio.Document visioDocument)
         {
+            AddDocument(visioDocument, true);
+        }
+
+        /// <summary>
+        /// Wraps a drawing made from the add-in's template or opened with User.IsServerVirtualization, and one the
+        /// add-in creates itself for a diagram (while InternalDocOpen is set). An opened drawing's settings are read.
+        /// </summary>
+        private static void AddDocument(Visio.Document visioDocument, bool opened)
+        {
             try
             {
-                if (IsAddinDrawing(visioDocument))
+                if ((!opened && Global.InternalDocOpen) || IsAddinDrawing(visioDocument))
                 {
-                    ReadDocumentSettings(visioDocument);
+                    if (opened)
+                    {
+                        ReadDocumentSettings(visioDocument);
+                    }
                     Wrap(visioDocument);
                 }
             }
