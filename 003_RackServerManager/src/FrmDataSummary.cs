@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -30,7 +29,6 @@ namespace RackServerManager
         private DataGridView dataGridViewRack;
         private DataGridView dataGridViewServer;
         private Button btnExport;
-        private IContainer components;
 
         public FrmDataSummary()
         {
@@ -85,9 +83,6 @@ namespace RackServerManager
         /// </summary>
         protected override bool OnWizardFinish()
         {
-            Global.SheetColoSelect = ColoSheet;
-            Global.SheetRackSelect = RackSheet;
-            Global.SheetServerSelect = ServerSheet;
             Global.ColoSelectQuery = "SELECT " + Columns(Global.ColoFieldColoName, Global.ColoFieldMaxUnits) + " FROM [" + ColoSheet + "]";
             Global.RackSelectQuery = "SELECT " + Columns(Global.RackFieldRackName, Global.RackFieldPowerRating, Global.RackFieldMaxUnits, Global.RackFieldColoName)
                                    + " FROM [" + RackSheet + "]";
@@ -109,10 +104,6 @@ namespace RackServerManager
             try
             {
                 ExcelServiceManager.ExportToExcel(this.dataGridViewColo, this.dataGridViewRack, this.dataGridViewServer);
-            }
-            catch (RackException ex)
-            {
-                RackException.HandleExceptions(Global.GetResourceString("Exception_MsgBox_Caption"), Global.GetResourceString("Exception_UsrMsg"), ex);
             }
             catch (Exception ex)
             {
@@ -199,13 +190,6 @@ namespace RackServerManager
             {
                 RackException.HandleExceptions(Global.GetResourceString("Exception_MsgBox_Caption"), Global.GetResourceString("Exception_UsrMsg"), ex);
             }
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-                components.Dispose();
-            base.Dispose(disposing);
         }
     }
 }

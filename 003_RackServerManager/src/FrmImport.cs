@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -22,7 +21,6 @@ namespace RackServerManager
         private Button btnBrowse;
         private RadioButton rbWizard;
         private RadioButton rbManual;
-        private IContainer components;
 
         public FrmImport()
         {
@@ -179,13 +177,6 @@ namespace RackServerManager
             {
                 RackException.HandleExceptions(Global.GetResourceString("Exception_MsgBox_Caption"), Global.GetResourceString("Exception_UsrMsg"), ex);
             }
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-                components.Dispose();
-            base.Dispose(disposing);
         }
     }
 }
