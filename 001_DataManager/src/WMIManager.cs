@@ -126,13 +126,14 @@ namespace DataManager
       string colName;
       int len;
 
-      if (columns != null)
+      // The Hashtable holds the names of this query only, so a column repeated within one call
+      // throws ArgumentException while a later query on this instance may ask for it again.
+      columnlist.Clear();
+      if (columns != null && columns.Length > 0)
       {
         foreach (string column in columns)
         {
           colName = column;
-          // The Hashtable keeps names across calls on this instance, so a repeated column name
-          // throws ArgumentException.
           columnlist.Add(colName, "");
           sb.Append(colName);
           sb.Append(" , "); //Seperators for fields
@@ -141,6 +142,10 @@ namespace DataManager
         // Removing the two characters before the final space turns "Select Name , Size , " into
         // "Select Name , Size " so the next append gives "Select Name , Size  from X".
         sb.Remove(len - 3, 2); // To remove the last ','
+      }
+      else
+      {
+        sb.Append("*"); // No columns asks for all of them.
       }
 
       sb.Append(" from ");
@@ -198,6 +203,8 @@ namespace DataManager
 					catch
 					{ ; }
 				}
+				collectionObj.Dispose();
+				searcher.Dispose();
 			}
 		}
 	}

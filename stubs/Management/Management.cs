@@ -109,7 +109,7 @@ namespace System.Management
         internal ManagementObject(List<PropertyData> properties) : base(properties) { }
     }
 
-    public class ManagementObjectCollection : IEnumerable
+    public class ManagementObjectCollection : IEnumerable, IDisposable
     {
         private readonly List<ManagementObject> items;
 
@@ -122,9 +122,13 @@ namespace System.Management
         {
             return items.GetEnumerator();
         }
+
+        public void Dispose()
+        {
+        }
     }
 
-    public class ManagementObjectSearcher
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly ObjectQuery query;
 
@@ -167,6 +171,10 @@ namespace System.Management
                 result.Add(new ManagementObject(properties));
             }
             return new ManagementObjectCollection(result);
+        }
+
+        public void Dispose()
+        {
         }
     }
 

@@ -17,15 +17,9 @@ namespace RackServer.Tests
                 manager.CreateWmiQuery("Win32_OperatingSystem", string.Empty, "Caption", "CSDVersion"));
             Assert.Equal("Select PercentProcessorTime  from Win32_PerfFormattedData_PerfOS_Processor where Name = '_Total'",
                 manager.CreateWmiQuery("Win32_PerfFormattedData_PerfOS_Processor", "Name = '_Total'", "PercentProcessorTime"));
-        }
-
-        [Fact]
-        public void CreateWmiQueryRefusesAColumnAlreadyAskedForOnTheSameInstance()
-        {
-            WmiManager manager = new WmiManager();
-            manager.CreateWmiQuery("Win32_Processor", string.Empty, "Name");
-
-            Assert.Throws<ArgumentException>(() => manager.CreateWmiQuery("Win32_BaseBoard", string.Empty, "Name"));
+            // The same instance asks for a column of an earlier query again.
+            Assert.Equal("Select Caption  from Win32_OperatingSystem",
+                manager.CreateWmiQuery("Win32_OperatingSystem", string.Empty, "Caption"));
         }
 
         [Fact]
