@@ -32,13 +32,15 @@ namespace ExcelManager
 
         public static bool ExcelInstalled()
         {
-            string keyOffice2010path = @"SOFTWARE\Microsoft\Office\12.0\Excel";
+            string keyOffice2007path = @"SOFTWARE\Microsoft\Office\12.0\Excel";
             string keyOffice2003path = @"SOFTWARE\Microsoft\Office\11.0\Excel";
-            // Both the 11.0 and 12.0 Excel keys are checked, and either one being present counts
-            // as installed.
+            // Excel 2010 and later (14.0 and up) are found by the Excel.Application class, which
+            // every version registers. Any one of the three keys being present counts as installed.
+            string keyExcelClasspath = @"SOFTWARE\Classes\Excel.Application";
             RegistryKey rk1 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, Environment.MachineName).OpenSubKey(keyOffice2003path);
-            RegistryKey rk2 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, Environment.MachineName).OpenSubKey(keyOffice2010path); 
-            if (rk1 == null && rk2 == null)
+            RegistryKey rk2 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, Environment.MachineName).OpenSubKey(keyOffice2007path); 
+            RegistryKey rk3 = RegistryKey.OpenRemoteBaseKey(RegistryHive.LocalMachine, Environment.MachineName).OpenSubKey(keyExcelClasspath);
+            if (rk1 == null && rk2 == null && rk3 == null)
             {
                 return false;
             }
@@ -48,11 +50,15 @@ namespace ExcelManager
         {
             Process p = new Process();
             RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Office\12.0\Excel\InstallRoot");
-            // When the key is absent, FileName is left unset and Start runs with only the
-            // arguments.
+            // When the key is absent, as with other Excel versions, the shell finds EXCEL.EXE
+            // through the path Excel registers for it.
             if (rk != null)
             {
                 p.StartInfo.FileName = rk.GetValue("Path").ToString() + "EXCEL.EXE";
+            }
+            else
+            {
+                p.StartInfo.FileName = "EXCEL.EXE";
             }
             // The file name is wrapped in quotes so a path containing spaces reaches the process
             // as one argument.
@@ -106,7 +112,7 @@ namespace ExcelManager
             }
             catch (Exception ex)
             {
-                throw new RackException("Get Excel Sheets Name", ex.InnerException);
+                throw new RackException("Get Excel Sheets Name", ex);
             }
             #endregion
             finally
@@ -152,7 +158,7 @@ namespace ExcelManager
             }
             catch (Exception ex)
             {
-                throw new RackException("Get Excel Columns Name", ex.InnerException);
+                throw new RackException("Get Excel Columns Name", ex);
             }
             #endregion
             finally
@@ -201,10 +207,14 @@ namespace ExcelManager
                     }
 
                     ExcelReportFile = new Microsoft.Office.Interop.Excel.Application();
-                    // Sheets are taken by 1-based index below, so the created workbook must
-                    // contain at least three sheets.
-                    WorkBook = ExcelReportFile.Workbooks.Add(@"workbook");
+                    // Sheets are taken by 1-based index below, so sheets are added after the last
+                    // one until the new default workbook holds three.
+                    WorkBook = ExcelReportFile.Workbooks.Add(Type.Missing);
                     WorkSheets = WorkBook.Sheets;
+                    while (WorkSheets.Count < 3)
+                    {
+                        WorkSheets.Add(Type.Missing, WorkSheets[WorkSheets.Count], Type.Missing, Type.Missing);
+                    }
                     WorkSheetColo = WorkSheets[1] as Worksheet;
                     WorkSheetColo.Name = @"Colo Details";
                     WorkSheetRack = WorkSheets[2] as Worksheet;
@@ -270,7 +280,7 @@ namespace ExcelManager
                             {
                                 // The sheet row is offset by 2 to skip the 1-based header row, and
                                 // the column is offset by 1 because sheet columns start at 1.
-                                WorkSheetColo.Cells[(i + 2), (j + 1)] = ((string)dataGridViewRow.Cells[j].Value);
+                                WorkSheetColo.Cells[(i + 2), (j + 1)] = Convert.ToString(dataGridViewRow.Cells[j].Value, CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -281,7 +291,7 @@ namespace ExcelManager
                             DataGridViewRow dataGridViewRow = RowRack[i];
                             for (int j = 0; j < dataGridViewRack.Columns.Count; j++)
                             {
-                                WorkSheetRack.Cells[(i + 2), (j + 1)] = ((string)dataGridViewRow.Cells[j].Value);
+                                WorkSheetRack.Cells[(i + 2), (j + 1)] = Convert.ToString(dataGridViewRow.Cells[j].Value, CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -292,7 +302,7 @@ namespace ExcelManager
                             DataGridViewRow dataGridViewRow = RowServer[i];
                             for (int j = 0; j < dataGridViewServer.Columns.Count; j++)
                             {
-                                WorkSheetServer.Cells[(i + 2), (j + 1)] = ((string)dataGridViewRow.Cells[j].Value);
+                                WorkSheetServer.Cells[(i + 2), (j + 1)] = Convert.ToString(dataGridViewRow.Cells[j].Value, CultureInfo.InvariantCulture);
                             }
                         }
                     }
@@ -324,7 +334,7 @@ namespace ExcelManager
                 }
                 catch (Exception ex)
                 {
-                    throw new RackException(ex.Message, ex.InnerException);
+                    throw new RackException(ex.Message, ex);
                 }
                 #endregion
                 finally
@@ -342,17 +352,18 @@ namespace ExcelManager
                         // Each interop object held in a static field is released, and the forced
                         // collection then frees any remaining runtime wrappers so the spreadsheet
                         // process can exit.
-                        Marshal.ReleaseComObject(WorkSheetColo);
-                        Marshal.ReleaseComObject(WorkSheetRack);
-                        Marshal.ReleaseComObject(WorkSheetServer);
-                        Marshal.ReleaseComObject(WorkSheets);
-                        Marshal.ReleaseComObject(WorkBook);
+                        // An export that failed early has not set every field.
+                        if (WorkSheetColo != null) Marshal.ReleaseComObject(WorkSheetColo);
+                        if (WorkSheetRack != null) Marshal.ReleaseComObject(WorkSheetRack);
+                        if (WorkSheetServer != null) Marshal.ReleaseComObject(WorkSheetServer);
+                        if (WorkSheets != null) Marshal.ReleaseComObject(WorkSheets);
+                        if (WorkBook != null) Marshal.ReleaseComObject(WorkBook);
                         Marshal.ReleaseComObject(ExcelReportFile);
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
-                        // These are reset so the next export does not find stale references. The
-                        // worksheet fields keep their released objects until the next export
-                        // reassigns them.
+                        // These are reset so the next export does not find stale references.
+                        WorkSheetColo = WorkSheetRack = WorkSheetServer = null;
+                        WorkSheets = null;
                         WorkBook = null;
                         ExcelReportFile = null;
                     }
@@ -378,7 +389,7 @@ namespace ExcelManager
             }
             catch (Exception ex)
             {
-                throw new RackException("Get Excel Data", ex.InnerException);
+                throw new RackException("Get Excel Data", ex);
             }
             #endregion
             finally

@@ -138,6 +138,15 @@ namespace Microsoft.Office.Interop.Excel
         {
             get { return base[index - 1]; }
         }
+
+        /// <summary>Adds a worksheet after the sheet given as After, else before the sheet given as Before, else first.</summary>
+        public object Add(object Before, object After, object Count, object Type)
+        {
+            Worksheet sheet = new Worksheet { Name = "Sheet" + (base.Count + 1) };
+            int index = IndexOf(After);
+            Insert(index >= 0 ? index + 1 : Math.Max(IndexOf(Before), 0), sheet);
+            return sheet;
+        }
     }
 
     public class Worksheet
