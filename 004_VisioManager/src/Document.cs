@@ -587,13 +587,14 @@ namespace VisioManager
                         {
                             // InternalDocOpen is raised while the new document opens, which lets
                             // the application treat it as an add-in document. It is cleared once
-                            // the wrapper for it is obtained.
+                            // the wrapper for it is obtained, or when the template can't be opened.
                             Global.InternalDocOpen = true;
                             currDoc = ((Microsoft.Office.Interop.Visio.Application)Global.VisioApp).Documents.AddEx(Global.RackServerTemplate, Microsoft.Office.Interop.Visio.VisMeasurementSystem.visMSUS, 0, 0);
                             break;
                         }
                         catch (System.Runtime.InteropServices.COMException)
                         {
+                            Global.InternalDocOpen = false;
                             MessageBox.Show(String.Format(System.Globalization.CultureInfo.CurrentCulture, Global.GetResourceString("MessageFileNotFound"), Global.RackServerTemplate), Global.GetResourceString("MessageBoxCaption"), MessageBoxButtons.OK, MessageBoxIcon.Error, MessageBoxDefaultButton.Button1);
                             return;
                         }
@@ -648,12 +649,19 @@ namespace VisioManager
             catch (RackException ex)
             {
                 RackException.HandleExceptions(Global.GetResourceString("Exception_MsgBox_Caption"), Global.GetResourceString("Exception_UsrMsg"), ex.InnerException);
-                docHost.StopDiagramGeneration(Global.ThreadStop.ERROR);
+                // A failure before a host is found leaves no generation to stop.
+                if (docHost != null)
+                {
+                    docHost.StopDiagramGeneration(Global.ThreadStop.ERROR);
+                }
             }
             catch (Exception ex)
             {
                 RackException.HandleExceptions(Global.GetResourceString("Exception_MsgBox_Caption"), Global.GetResourceString("Exception_UsrMsg"), ex);
-                docHost.StopDiagramGeneration(Global.ThreadStop.ERROR);
+                if (docHost != null)
+                {
+                    docHost.StopDiagramGeneration(Global.ThreadStop.ERROR);
+                }
             }
             finally
             {
@@ -765,9 +773,8 @@ namespace VisioManager
                     int rackCntr = 1;
                     int page = 1;
                     // Selects the racks of this colo. Single quotes in the name are doubled so the
-                    // name stays one literal. With no wildcard, Like here acts as an equality
-                    // match.
-                    foreach (int rackRowId in rackDR.GetDataRowIDs("[" + rackDR.DataColumns[Global.RackFieldColoName].Name + "] Like " + "'" + coloName.Replace("'", "''") + "'"))
+                    // name stays one literal.
+                    foreach (int rackRowId in rackDR.GetDataRowIDs("[" + rackDR.DataColumns[Global.RackFieldColoName].Name + "] = " + "'" + coloName.Replace("'", "''") + "'"))
                     {
                         // A full row wraps down 1.35 inches. The rows fall at y = 9.35, 8.0, 6.65,
                         // 5.3, 3.95 and 2.6. The seventh row would be at 1.25, below 2.0, which

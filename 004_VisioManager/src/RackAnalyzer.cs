@@ -315,9 +315,8 @@ namespace VisioManager
 
                 // Selects the server rows whose colo and rack names equal this rack's names.
                 // Single quotes are doubled so a name such as O'Hare does not break the filter
-                // string. The names are used as Like patterns, so any wildcard characters in them
-                // still act as wildcards.
-                Array rowIDs = ServerDR.GetDataRowIDs("[" + ServerDR.DataColumns[Global.ServerFieldColoName].Name + "] Like '" + coloName.Replace("'", "''") + "' AND [" + ServerDR.DataColumns[Global.ServerFieldRackName].Name + "] Like '" + rackName.Replace("'", "''") + "'");
+                // string.
+                Array rowIDs = ServerDR.GetDataRowIDs("[" + ServerDR.DataColumns[Global.ServerFieldColoName].Name + "] = '" + coloName.Replace("'", "''") + "' AND [" + ServerDR.DataColumns[Global.ServerFieldRackName].Name + "] = '" + rackName.Replace("'", "''") + "'");
                 Hashtable serverTable = new Hashtable(); 
 
                 foreach (int rowID in rowIDs)
@@ -348,10 +347,12 @@ namespace VisioManager
                         {
                             if (statusDlg != null)
                             {
-                                // Keeps the error text only up to and including its first period.
-                                // If there is no period, IndexOf gives -1 and Remove(0) empties
-                                // the message.
-                                errMsg = errMsg.Remove(errMsg.IndexOf('.') + 1);
+                                // Keeps the error text only up to and including its first period;
+                                // a text without a period is kept whole.
+                                if (errMsg.IndexOf('.') >= 0)
+                                {
+                                    errMsg = errMsg.Remove(errMsg.IndexOf('.') + 1);
+                                }
                                 statusDlg.UpdateStatus(string.Format(CultureInfo.CurrentCulture, Global.GetResourceString("StatusAnalyzeServerError"), coloName, rackName, serverName, errMsg));
                             }
                         }

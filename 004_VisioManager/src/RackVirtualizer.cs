@@ -321,8 +321,8 @@ namespace VisioManager
                 string criteriaColoName = strColoName.Replace("'", "''");
                 string criteriaRackName = strRackName.Replace("'", "''");
                 Array rackShapeIDs = RackDR.GetDataRowIDs(
-                    "[" + RackDR.DataColumns[Global.RackFieldColoName].Name + "] Like '" + criteriaColoName +
-                    "' AND [" + RackDR.DataColumns[Global.RackFieldRackName].Name + "] Like '" + criteriaRackName + "'");
+                    "[" + RackDR.DataColumns[Global.RackFieldColoName].Name + "] = '" + criteriaColoName +
+                    "' AND [" + RackDR.DataColumns[Global.RackFieldRackName].Name + "] = '" + criteriaRackName + "'");
 
                 if (rackShapeIDs.Length == 0)
                 {
@@ -381,7 +381,7 @@ namespace VisioManager
                 }
 
                 Array serverShapeIDs = ServerDR.GetDataRowIDs(
-                    "[" + ServerDR.DataColumns[Global.ServerFieldColoName].Name + "] Like '" + criteriaColoName + "' AND [" + ServerDR.DataColumns[Global.ServerFieldRackName].Name + "] Like '" + criteriaRackName + "'");
+                    "[" + ServerDR.DataColumns[Global.ServerFieldColoName].Name + "] = '" + criteriaColoName + "' AND [" + ServerDR.DataColumns[Global.ServerFieldRackName].Name + "] = '" + criteriaRackName + "'");
 
                 ArrayList dataArray = new ArrayList();
                 string strCPU;

@@ -106,6 +106,22 @@ namespace RackServer.Tests
                 Assert.Equal(new[] { "London", "Paris" }, other.Pages.Cast<Visio.Page>().Select(p => p.NameU));
                 Assert.Equal(3, AddinHost.RackShapes(other).Count());
                 Assert.Equal(3, AddinHost.RackShapes(host.Drawing).Count());
+
+                // A template the host can't read is reported, and the add-in goes on.
+                string template = File.ReadAllText(Global.RackServerTemplate);
+                File.WriteAllText(Global.RackServerTemplate, string.Empty);
+                try
+                {
+                    ImportInventory(host, false);
+                    Assert.True(AddinHost.Pump(() => host.Messages.Count == 1));
+                    AddinHost.Pump(() => false, 500);
+                }
+                finally
+                {
+                    File.WriteAllText(Global.RackServerTemplate, template);
+                }
+                Assert.StartsWith(Global.GetResourceString("Exception_UsrMsg"), host.Messages[0]);
+                Assert.Equal(2, host.App.Documents.Cast<Visio.Document>().Count(d => d.Type == Visio.VisDocumentTypes.visTypeDrawing));
             }
         }
 
