@@ -238,8 +238,10 @@ namespace RackServerManager
                 {
                     errorUserUserName = true;
                     throw new RackException(string.Format(CultureInfo.CurrentCulture, Global.GetResourceString("SDK_Error"),
-                                                System.Environment.UserName, Global.ServerName));
+                                                Global.UserCredentials ? Global.UserName : System.Environment.UserName, Global.ServerName));
                 }
+                // The connection only checked the server, so it is closed again.
+                Rootmg.Dispose();
                 Global.DTOption = Global.DataOption.DurationMetric;
                 Close();
             }

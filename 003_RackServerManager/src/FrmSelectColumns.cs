@@ -138,18 +138,19 @@ namespace RackServerManager
                       // Each query selects the chosen worksheet columns and renames them to the
                       // fixed Global field names, so the import reads the same names whatever the
                       // sheet headers are. For example, picking a column "Site" for the colo name
-                      // gives "[Site] as [" + ColoFieldColoName + "]".
-                      Global.ColoSelectQuery = "SELECT [" + cmbColoName3.SelectedItem + "] as [" + Global.ColoFieldColoName + "], [" + cmbColoMaxUnits.SelectedItem + "] as [" + Global.ColoFieldMaxUnits + "] "
+                      // gives "[Site] as [" + ColoFieldColoName + "]". A "]" in a column name is
+                      // doubled so the name stays one bracketed identifier.
+                      Global.ColoSelectQuery = "SELECT [" + cmbColoName3.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.ColoFieldColoName + "], [" + cmbColoMaxUnits.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.ColoFieldMaxUnits + "] "
                                                      + "FROM [" + Global.SheetColoSelect + "]";
-                      Global.RackSelectQuery = "SELECT [" + cmbRackName2.SelectedItem + "] as [" + Global.RackFieldRackName + "], [" + cmbPowerRating2.SelectedItem + "] as [" + Global.RackFieldPowerRating + "], "
-                                                   + "[" + cmbMaxUnits.SelectedItem + "] as [" + Global.RackFieldMaxUnits + "], [" + cmbColoName2.SelectedItem + "] as [" + Global.RackFieldColoName + "] "
+                      Global.RackSelectQuery = "SELECT [" + cmbRackName2.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.RackFieldRackName + "], [" + cmbPowerRating2.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.RackFieldPowerRating + "], "
+                                                   + "[" + cmbMaxUnits.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.RackFieldMaxUnits + "], [" + cmbColoName2.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.RackFieldColoName + "] "
                                                    + " FROM [" + Global.SheetRackSelect + "]";
                       // The server query also returns empty-string columns for the server fields
                       // this page never maps. This gives the result the full set of server field
                       // names, with those values left blank.
-                      Global.ServerSelectQuery = "SELECT [" + cmbNetworkName.SelectedItem + "] as [" + Global.ServerFieldNetworkName + "], [" + cmbPowerRating1.SelectedItem + "] as [" + Global.ServerFieldPowerRating + "], "
-                                                 + "[" + cmbSpaceUsed.SelectedItem + "] as [" + Global.ServerFieldRackSpace + "], [" + cmbRackName1.SelectedItem + "] as [" + Global.ServerFieldRackName + "], "
-                                                 + "[" + cmbColoName1.SelectedItem + "] as [" + Global.ServerFieldColoName + "], "
+                      Global.ServerSelectQuery = "SELECT [" + cmbNetworkName.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.ServerFieldNetworkName + "], [" + cmbPowerRating1.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.ServerFieldPowerRating + "], "
+                                                 + "[" + cmbSpaceUsed.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.ServerFieldRackSpace + "], [" + cmbRackName1.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.ServerFieldRackName + "], "
+                                                 + "[" + cmbColoName1.SelectedItem.ToString().Replace("]", "]]") + "] as [" + Global.ServerFieldColoName + "], "
                                                  + "'' as [" + Global.ServerFieldIPAdress + "], '' as [" + Global.ServerFieldOperatingSystem + "], '' as [" + Global.ServerFieldProcessor + "], '' as [" + Global.ServerFieldCpuUsage + "], "
                                                  + " '' as [" + Global.ServerFieldTotalMem + "], '' as [" + Global.ServerFieldAvailMem + "], '' as [" + Global.ServerFieldIsVirtual + "], '' as [" + Global.ServerFieldNetworkUsage + "]"
                                                  + " FROM [" + Global.SheetServerSelect + "]";
@@ -770,7 +771,7 @@ namespace RackServerManager
             }
             catch (Exception e)
             {
-                throw new RackException("Load Server Column Names", e.InnerException);
+                throw new RackException("Load Server Column Names", e);
             }
         }
         /// <summary>
@@ -836,7 +837,7 @@ namespace RackServerManager
             }
             catch (Exception e)
             {
-                throw new RackException("Load Rack Column Names", e.InnerException);
+                throw new RackException("Load Rack Column Names", e);
             }
 
         }
@@ -881,7 +882,7 @@ namespace RackServerManager
             }
             catch (Exception e)
             {
-                throw new RackException("Load Colo Column Names", e.InnerException);
+                throw new RackException("Load Colo Column Names", e);
             }
 
         }

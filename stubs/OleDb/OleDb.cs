@@ -116,7 +116,8 @@ namespace System.Data.OleDb
     internal class OleDbDataAdapter : IDisposable
     {
         private static readonly Regex Query = new Regex(@"^\s*SELECT\s+(?<list>.*?)\s+FROM\s+\[(?<sheet>[^\]]+)\]\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-        private static readonly Regex Item = new Regex(@"(?:\[(?<column>[^\]]*)\]|'(?<text>[^']*)')(?:\s+as\s+\[(?<alias>[^\]]*)\])?", RegexOptions.IgnoreCase);
+        // In a bracketed name "]]" stands for "]".
+        private static readonly Regex Item = new Regex(@"(?:\[(?<column>(?:[^\]]|\]\])*)\]|'(?<text>[^']*)')(?:\s+as\s+\[(?<alias>[^\]]*)\])?", RegexOptions.IgnoreCase);
         private readonly string selectCommand;
         private readonly string connectionString;
 
@@ -145,9 +146,9 @@ namespace System.Data.OleDb
             {
                 foreach (Match item in Item.Matches(query.Groups["list"].Value))
                 {
-                    if (item.Groups["column"].Success && !sheet.Columns.Contains(item.Groups["column"].Value))
+                    if (item.Groups["column"].Success && !sheet.Columns.Contains(Column(item)))
                     {
-                        throw new OleDbException("No value given for one or more required parameters: no column [" + item.Groups["column"].Value + "] in '" + sheet.TableName + "'.");
+                        throw new OleDbException("No value given for one or more required parameters: no column [" + Column(item) + "] in '" + sheet.TableName + "'.");
                     }
                     items.Add(item);
                 }
@@ -163,7 +164,7 @@ namespace System.Data.OleDb
                 }
                 foreach (Match item in items)
                 {
-                    dataTable.Columns.Add(item.Groups["alias"].Success ? item.Groups["alias"].Value : item.Groups["column"].Value, typeof(string));
+                    dataTable.Columns.Add(item.Groups["alias"].Success ? item.Groups["alias"].Value : Column(item), typeof(string));
                 }
             }
             foreach (DataRow row in sheet.Rows)
@@ -171,11 +172,16 @@ namespace System.Data.OleDb
                 object[] values = row.ItemArray;
                 if (items.Count > 0)
                 {
-                    values = items.ConvertAll(item => item.Groups["column"].Success ? row[item.Groups["column"].Value] : item.Groups["text"].Value).ToArray();
+                    values = items.ConvertAll(item => item.Groups["column"].Success ? row[Column(item)] : item.Groups["text"].Value).ToArray();
                 }
                 dataTable.Rows.Add(values);
             }
             return sheet.Rows.Count;
+        }
+
+        private static string Column(Match item)
+        {
+            return item.Groups["column"].Value.Replace("]]", "]");
         }
 
         public void Dispose()

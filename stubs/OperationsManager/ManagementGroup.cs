@@ -13,7 +13,7 @@ using Microsoft.EnterpriseManagement.Monitoring;
 
 namespace Microsoft.EnterpriseManagement
 {
-    public class ManagementGroup
+    public class ManagementGroup : IDisposable
     {
         private readonly List<MonitoringObject> objects;
 
@@ -52,6 +52,10 @@ namespace Microsoft.EnterpriseManagement
         {
             return Criteria.Select(objects, criteria.Text, new[] { "Name", "Path", "DisplayName", "FullName" },
                 o => new object[] { o.Name, o.Path, o.DisplayName, o.FullName });
+        }
+
+        public void Dispose()
+        {
         }
     }
 
