@@ -139,12 +139,11 @@ namespace Microsoft.Office.Interop.Excel
             get { return base[index - 1]; }
         }
 
-        /// <summary>Adds a worksheet after the sheet given as After, else before the sheet given as Before, else first.</summary>
+        /// <summary>Adds a worksheet after the sheet given as After (first without one).</summary>
         public object Add(object Before, object After, object Count, object Type)
         {
             Worksheet sheet = new Worksheet { Name = "Sheet" + (base.Count + 1) };
-            int index = IndexOf(After);
-            Insert(index >= 0 ? index + 1 : Math.Max(IndexOf(Before), 0), sheet);
+            Insert(IndexOf(After) + 1, sheet);
             return sheet;
         }
     }
