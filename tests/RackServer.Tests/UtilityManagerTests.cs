@@ -37,12 +37,12 @@ namespace RackServer.Tests
         public void EveryResourceKeyUsedInTheSourcesExists()
         {
             DirectoryInfo root = new DirectoryInfo(Path.GetDirectoryName(new Uri(typeof(UtilityManagerTests).Assembly.CodeBase).LocalPath));
-            while (!Directory.Exists(Path.Combine(root.FullName, "005_UtilityManager")))
+            while (!Directory.Exists(Path.Combine(root.FullName, "UtilityManager")))
                 root = root.Parent;
             List<string> missing = new List<string>();
-            foreach (DirectoryInfo part in root.GetDirectories("00*"))
+            foreach (string part in new[] { "DataManager", "ExcelManager", "RackServerManager", "VisioManager", "UtilityManager", "AddIn" })
             {
-                foreach (FileInfo file in part.GetFiles("*.cs", SearchOption.AllDirectories))
+                foreach (FileInfo file in new DirectoryInfo(Path.Combine(root.FullName, part)).GetFiles("*.cs", SearchOption.AllDirectories))
                 {
                     foreach (Match match in Regex.Matches(File.ReadAllText(file.FullName), "GetResourceString\\(\"([^\"]+)\"\\)"))
                     {
