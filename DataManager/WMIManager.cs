@@ -123,9 +123,6 @@ namespace DataManager
       //Selecting required columns.
       sb.Append("Select ");
 
-      string colName;
-      int len;
-
       // The Hashtable holds the names of this query only, so a column repeated within one call
       // throws ArgumentException while a later query on this instance may ask for it again.
       columnlist.Clear();
@@ -133,15 +130,13 @@ namespace DataManager
       {
         foreach (string column in columns)
         {
-          colName = column;
-          columnlist.Add(colName, "");
-          sb.Append(colName);
+          columnlist.Add(column, "");
+          sb.Append(column);
           sb.Append(" , "); //Seperators for fields
         }
-        len = sb.Length;
         // Removing the two characters before the final space turns "Select Name , Size , " into
         // "Select Name , Size " so the next append gives "Select Name , Size  from X".
-        sb.Remove(len - 3, 2); // To remove the last ','
+        sb.Remove(sb.Length - 3, 2); // To remove the last ','
       }
       else
       {

@@ -22,7 +22,7 @@ namespace ExcelManager
     {
         static OleDbConnection excelConnection;
         static OleDbDataAdapter excelAdapter;
-        private static Microsoft.Office.Interop.Excel.Application ExcelReportFile;
+        private static Microsoft.Office.Interop.Excel.Application ExcelApp;
         private static Workbook WorkBook;
         private static Sheets WorkSheets;
         private static Worksheet WorkSheetColo;
@@ -91,14 +91,14 @@ namespace ExcelManager
                 }
                 // Holds one entry per schema row, each a sheet or named range as the provider
                 // reports it.
-                string[] columns = new string[tbls.Rows.Count];
+                string[] sheetNames = new string[tbls.Rows.Count];
                 int j = 0;
                 foreach(System.Data.DataRow row in tbls.Rows)
                 {
-                    columns[j] = row["TABLE_NAME"].ToString();
+                    sheetNames[j] = row["TABLE_NAME"].ToString();
                     j++;
                 }
-                return columns;
+                return sheetNames;
             }
             catch (OleDbException ex)
             {
@@ -137,17 +137,15 @@ namespace ExcelManager
             {
                 System.Data.DataTable dt = new System.Data.DataTable();
                 dt.Locale = CultureInfo.InvariantCulture;
-                    // This is the string set by GetExcelSheetNames. sqlSelect must name a sheet or
-                    // range from that same workbook.
-                    string connectionString = Global.ExcelConnString;
-                    excelAdapter = new OleDbDataAdapter(sqlSelect, connectionString);
+                    // The connection string is the one set by GetExcelSheetNames. sqlSelect must
+                    // name a sheet or range from that same workbook.
+                    excelAdapter = new OleDbDataAdapter(sqlSelect, Global.ExcelConnString);
                     excelAdapter.Fill(dt);
                     // create an array with column count
                     string[] columns = new string[dt.Columns.Count];
-                    // i and j always advance together, so each column name lands at its own index.
-                    for (int i = 0,j=0; i < dt.Columns.Count & j < dt.Columns.Count; i++ , j++)
+                    for (int i = 0; i < dt.Columns.Count; i++)
                     {
-                        columns[j] = dt.Columns[i].ColumnName;
+                        columns[i] = dt.Columns[i].ColumnName;
                     }
                     return columns;
             }
@@ -195,8 +193,8 @@ namespace ExcelManager
                     CultureInfo provider = new CultureInfo("ur-PK");
                     // The current time is formatted with a fixed culture, and ':' and '/' become
                     // '-' because neither may appear in a file name.
-                    string str = Convert.ToString(date, provider).Replace(':', '-').Replace('/', '-');
-                    saveFileDialog.FileName = Global.GetResourceString("VirtualRack_ReportName") + str;
+                    string timeStamp = Convert.ToString(date, provider).Replace(':', '-').Replace('/', '-');
+                    saveFileDialog.FileName = Global.GetResourceString("VirtualRack_ReportName") + timeStamp;
                     saveFileDialog.Title = Global.GetResourceString("ExcelReport_FileDialog_Title");
                     saveFileDialog.InitialDirectory = Global.AppPath(); 
                     saveFileDialog.Filter = Global.GetResourceString("Excel_FileDialog_Filter");
@@ -206,10 +204,10 @@ namespace ExcelManager
                         return;
                     }
 
-                    ExcelReportFile = new Microsoft.Office.Interop.Excel.Application();
+                    ExcelApp = new Microsoft.Office.Interop.Excel.Application();
                     // Sheets are taken by 1-based index below, so sheets are added after the last
                     // one until the new default workbook holds three.
-                    WorkBook = ExcelReportFile.Workbooks.Add(Type.Missing);
+                    WorkBook = ExcelApp.Workbooks.Add(Type.Missing);
                     WorkSheets = WorkBook.Sheets;
                     while (WorkSheets.Count < 3)
                     {
@@ -341,14 +339,14 @@ namespace ExcelManager
                 {
                     // The workbook is closed without saving before Quit, so the spreadsheet
                     // application does not prompt for unsaved changes.
-                    if (ExcelReportFile != null)
+                    if (ExcelApp != null)
                     {
                         if (WorkBook != null)
                         {
                             WorkBook.Close(false, string.Empty, false);
                         }
-                        ExcelReportFile.Workbooks.Close();
-                        ExcelReportFile.Quit();
+                        ExcelApp.Workbooks.Close();
+                        ExcelApp.Quit();
                         // Each interop object held in a static field is released, and the forced
                         // collection then frees any remaining runtime wrappers so the spreadsheet
                         // process can exit.
@@ -358,14 +356,14 @@ namespace ExcelManager
                         if (WorkSheetServer != null) Marshal.ReleaseComObject(WorkSheetServer);
                         if (WorkSheets != null) Marshal.ReleaseComObject(WorkSheets);
                         if (WorkBook != null) Marshal.ReleaseComObject(WorkBook);
-                        Marshal.ReleaseComObject(ExcelReportFile);
+                        Marshal.ReleaseComObject(ExcelApp);
                         GC.Collect();
                         GC.WaitForPendingFinalizers();
                         // These are reset so the next export does not find stale references.
                         WorkSheetColo = WorkSheetRack = WorkSheetServer = null;
                         WorkSheets = null;
                         WorkBook = null;
-                        ExcelReportFile = null;
+                        ExcelApp = null;
                     }
                 }
             }
@@ -376,9 +374,9 @@ namespace ExcelManager
             {
                 System.Data.DataTable dt = new System.Data.DataTable();
                 dt.Locale = CultureInfo.InvariantCulture;
-                // This is the string set by GetExcelSheetNames, as for GetColumnNamesFromExcel.
-                string connectionString = Global.ExcelConnString;
-                excelAdapter = new OleDbDataAdapter(sqlSelect, connectionString);
+                // The connection string is the one set by GetExcelSheetNames, as for
+                // GetColumnNamesFromExcel.
+                excelAdapter = new OleDbDataAdapter(sqlSelect, Global.ExcelConnString);
                 excelAdapter.Fill(dt);
                 return dt;
             }
