@@ -382,7 +382,7 @@ namespace RackServerManager
             this.Name = "FrmConfig";
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-            this.Load += new System.EventHandler(this.frmConfig_Load_1);
+            this.Load += new System.EventHandler(this.FrmConfig_Load);
             this.headerPanel.ResumeLayout(false);
             this.headerPanel.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBoxIcon)).EndInit();

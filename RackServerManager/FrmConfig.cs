@@ -194,7 +194,7 @@ namespace RackServerManager
         {
             // Every exception is caught inside this method. On failure the form stays open with an
             // error shown, and btnOK_Click's catch blocks never receive errors from this call.
-            bool errorUserUserName = false;
+            bool errorUserName = false;
             bool errTextBox = false;
             try
             {
@@ -214,18 +214,18 @@ namespace RackServerManager
                 if (Global.UserCredentials)
                 {
                     //To provide a secure password as the SCOM SDK requires
-                    SecureString SecurityAdminResult = new SecureString();
+                    SecureString securePassword = new SecureString();
                     // When called from btnOK_Click with explicit credentials, Global.Password is
                     // non-empty here, because that path rejects a blank password first.
                     for (int count = 0; count < Global.Password.Length; count++)
                     {
-                        SecurityAdminResult.AppendChar(Convert.ToChar
+                        securePassword.AppendChar(Convert.ToChar
                                            (Global.Password.Substring(count, 1), CultureInfo.CurrentCulture));
                     }
                     ManagementGroupConnectionSettings MgSettingsRoot =
                                              new ManagementGroupConnectionSettings(Global.ServerName);
                     MgSettingsRoot.UserName = Global.UserName;
-                    MgSettingsRoot.Password = SecurityAdminResult;
+                    MgSettingsRoot.Password = securePassword;
                     Rootmg = ManagementGroup.Connect(MgSettingsRoot);
                 }
                 else
@@ -236,7 +236,7 @@ namespace RackServerManager
                 // server field.
                 if (!Rootmg.IsConnected)
                 {
-                    errorUserUserName = true;
+                    errorUserName = true;
                     throw new RackException(string.Format(CultureInfo.CurrentCulture, Global.GetResourceString("SDK_Error"),
                                                 Global.UserCredentials ? Global.UserName : System.Environment.UserName, Global.ServerName));
                 }
@@ -273,9 +273,9 @@ namespace RackServerManager
                     errTextBox = false;
                     errorProviderRoot.SetError(txtBoxSCOMRoot, exception.Message);
                 }
-                else if (errorUserUserName)
+                else if (errorUserName)
                 {
-                    errorUserUserName = false;
+                    errorUserName = false;
                     errorProviderUserName.SetError(txtBoxUsername, exception.Message);
                 }
                 else
@@ -315,7 +315,7 @@ namespace RackServerManager
             }
         }
 
-        private void frmConfig_Load_1(object sender, EventArgs e)
+        private void FrmConfig_Load(object sender, EventArgs e)
         {
             try
             {
@@ -391,20 +391,20 @@ namespace RackServerManager
                 bool scomSDKInstalled = false;
                 try
                 {
-                    AssemblyName[] asssemblies = System.Reflection.Assembly.GetExecutingAssembly().GetReferencedAssemblies();
+                    AssemblyName[] assemblies = System.Reflection.Assembly.GetExecutingAssembly().GetReferencedAssemblies();
                     // Only the first referenced assembly with this name is examined. Every path
                     // through the loop body ends in a break.
-                    IEnumerable<AssemblyName> assCommon = from nextAssembly in asssemblies
+                    IEnumerable<AssemblyName> commonAssemblies = from nextAssembly in assemblies
                                                           where nextAssembly.Name == "Microsoft.EnterpriseManagement.OperationsManager.Common"
                                                           select nextAssembly;
-                    if (assCommon.Count() > 0)
+                    if (commonAssemblies.Count() > 0)
                     {
-                        foreach (AssemblyName ass in assCommon)
+                        foreach (AssemblyName assemblyName in commonAssemblies)
                         {
                             // If the SDK assembly cannot be loaded, Assembly.Load throws. The
                             // catch below then reports it and the property returns false, so the
                             // historical data option gets disabled.
-                            Assembly loadAssembly = Assembly.Load(ass);
+                            Assembly loadAssembly = Assembly.Load(assemblyName);
                             object[] customAttributes = loadAssembly.GetCustomAttributes(typeof(AssemblyFileVersionAttribute), false);
                             // If the assembly has no file version attribute, GetValue(0) throws
                             // and the same catch returns false.

@@ -709,13 +709,13 @@ namespace RackServerManager
                 cmbColoName1.Items.Add(Global.GetResourceString("FormSelectDefaultCombo_Text"));
                 // Every combo gets the same column list, so any column can be mapped to any field.
                 // Nothing stops the same column from being picked for two fields.
-                foreach (string myItem in Global.ExcelServerColumnNames)
+                foreach (string columnName in Global.ExcelServerColumnNames)
                 {
-                    cmbNetworkName.Items.Add(myItem);
-                    cmbPowerRating1.Items.Add(myItem);
-                    cmbSpaceUsed.Items.Add(myItem);
-                    cmbRackName1.Items.Add(myItem);
-                    cmbColoName1.Items.Add(myItem);  
+                    cmbNetworkName.Items.Add(columnName);
+                    cmbPowerRating1.Items.Add(columnName);
+                    cmbSpaceUsed.Items.Add(columnName);
+                    cmbRackName1.Items.Add(columnName);
+                    cmbColoName1.Items.Add(columnName);  
                }
                 // A field is pre-selected only when a worksheet column has exactly the same text
                 // as the field name. Items.Contains uses string equality, so the match is
@@ -791,12 +791,12 @@ namespace RackServerManager
                 cmbMaxUnits.Items.Add(Global.GetResourceString("FormSelectDefaultCombo_Text"));
                 cmbColoName2.Items.Add(Global.GetResourceString("FormSelectDefaultCombo_Text"));
                 // The rack fields draw only on the rack sheet's column list, not the server list.
-                foreach (string myItem in Global.ExcelRackColumnNames)
+                foreach (string columnName in Global.ExcelRackColumnNames)
                 {
-                    cmbRackName2.Items.Add(myItem);
-                    cmbPowerRating2.Items.Add(myItem);
-                    cmbMaxUnits.Items.Add(myItem);
-                    cmbColoName2.Items.Add(myItem);
+                    cmbRackName2.Items.Add(columnName);
+                    cmbPowerRating2.Items.Add(columnName);
+                    cmbMaxUnits.Items.Add(columnName);
+                    cmbColoName2.Items.Add(columnName);
                 }
                 if (cmbRackName2.Items.Contains(Global.RackFieldRackName) == false)
                 {
@@ -854,10 +854,10 @@ namespace RackServerManager
                 cmbColoName3.Items.Add(Global.GetResourceString("FormSelectDefaultCombo_Text"));
                 cmbColoMaxUnits.Items.Add(Global.GetResourceString("FormSelectDefaultCombo_Text"));
                 // The colo fields draw only on the colo sheet's column list.
-                foreach (string myItem in Global.ExcelColoColumnNames)
+                foreach (string columnName in Global.ExcelColoColumnNames)
                 {
-                    cmbColoName3.Items.Add(myItem);
-                    cmbColoMaxUnits.Items.Add(myItem);
+                    cmbColoName3.Items.Add(columnName);
+                    cmbColoMaxUnits.Items.Add(columnName);
                 }
                 if (cmbColoName3.Items.Contains(Global.ColoFieldColoName) == false)
                 {

@@ -96,13 +96,13 @@ namespace RackServerManager
                 UtilityManager.Global.SheetColoSelect = this.cmbSelectColo.SelectedItem.ToString();
 
                 // The brackets keep a sheet name with spaces together as one name in the query.
-                string serverSheet = "SELECT * FROM [" + UtilityManager.Global.SheetServerSelect + "]";
-                string rackSheet = "SELECT * FROM [" + UtilityManager.Global.SheetRackSelect + "]";
-                string coloSheet = "SELECT * FROM [" + UtilityManager.Global.SheetColoSelect + "]";
+                string serverQuery = "SELECT * FROM [" + UtilityManager.Global.SheetServerSelect + "]";
+                string rackQuery = "SELECT * FROM [" + UtilityManager.Global.SheetRackSelect + "]";
+                string coloQuery = "SELECT * FROM [" + UtilityManager.Global.SheetColoSelect + "]";
 
-                UtilityManager.Global.ExcelServerColumnNames = ExcelManager.ExcelServiceManager.GetColumnNamesFromExcel(serverSheet);
-                UtilityManager.Global.ExcelRackColumnNames = ExcelManager.ExcelServiceManager.GetColumnNamesFromExcel(rackSheet);
-                UtilityManager.Global.ExcelColoColumnNames = ExcelManager.ExcelServiceManager.GetColumnNamesFromExcel(coloSheet);
+                UtilityManager.Global.ExcelServerColumnNames = ExcelManager.ExcelServiceManager.GetColumnNamesFromExcel(serverQuery);
+                UtilityManager.Global.ExcelRackColumnNames = ExcelManager.ExcelServiceManager.GetColumnNamesFromExcel(rackQuery);
+                UtilityManager.Global.ExcelColoColumnNames = ExcelManager.ExcelServiceManager.GetColumnNamesFromExcel(coloQuery);
 
                 // The indexes are saved only after all three column reads succeed. The sheet names
                 // above are already stored by then.
