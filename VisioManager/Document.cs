@@ -343,7 +343,7 @@ namespace VisioManager
 
                         Global.UpdateDocumentProperty(visioDocument, (short)VisSectionIndices.visSectionUser, Global.WindowsAuthenticationProp, Global.WindowsAuthentication.ToString());
                         Global.UpdateDocumentProperty(visioDocument, (short)VisSectionIndices.visSectionUser, Global.UserCredentialsProp, Global.UserCredentials.ToString());
-                        Global.UpdateDocumentProperty(visioDocument, (short)VisSectionIndices.visSectionUser, Global.DataOptionProp.ToString(), Global.DTOption.ToString());
+                        Global.UpdateDocumentProperty(visioDocument, (short)VisSectionIndices.visSectionUser, Global.DataOptionProp, Global.DTOption.ToString());
                         documentSaved = true;
                     }
                 }
@@ -639,8 +639,8 @@ namespace VisioManager
                 }
                 // Shows the External Data window of the host document so the linked recordsets are
                 // visible while the racks are dropped.
-                short visAnchorMgrWin = Convert.ToInt16(Microsoft.Office.Interop.Visio.VisWinIDs.visWinIDExternalData, CultureInfo.InvariantCulture);
-                docHost.visioDocument.Application.ActiveWindow.Windows.get_ItemFromID(visAnchorMgrWin).Visible = true;
+                short externalDataWindowId = Convert.ToInt16(Microsoft.Office.Interop.Visio.VisWinIDs.visWinIDExternalData, CultureInfo.InvariantCulture);
+                docHost.visioDocument.Application.ActiveWindow.Windows.get_ItemFromID(externalDataWindowId).Visible = true;
                 docHost.CreateColoDiagram(currDoc);
             }
             catch (System.Threading.ThreadAbortException)
@@ -842,15 +842,15 @@ namespace VisioManager
             // Each legend entry is a text box from x 0.5 to 2.0, with a colour swatch to its right
             // from 2.0 to 3.5 and 0.3 inch high. Entries stack upward from y 0.25. The order
             // follows Hashtable enumeration, so it is not fixed.
-            double lopX = 0.5;
-            double hopX = 2.0;
-            double lopY = 0.25;
-            double hopY = 0.55;
+            double leftX = 0.5;
+            double rightX = 2.0;
+            double bottomY = 0.25;
+            double topY = 0.55;
             Microsoft.Office.Interop.Visio.Shape newShape;
             Hashtable legendHash = Global.AddLegends();
             foreach (string legend in legendHash.Keys)
             {
-                newShape = currPage.DrawRectangle(lopX, lopY, hopX, hopY);
+                newShape = currPage.DrawRectangle(leftX, bottomY, rightX, topY);
                 newShape.get_CellsU("LinePattern").FormulaU = "1";
                 newShape.get_CellsSRC((short)VisSectionIndices.visSectionCharacter, 0, (short)VisCellIndices.visCharacterSize).FormulaU = "12 pt";
                 newShape.get_CellsSRC((short)VisSectionIndices.visSectionCharacter, 0, (short)VisCellIndices.visCharacterStyle).FormulaU = "0";
@@ -858,19 +858,19 @@ namespace VisioManager
                 newShape.Text = legend;
                 // Shifts right by 1.5 for the swatch, then shifts back before the next row, so
                 // every text box starts at the same x.
-                lopX += 1.5;
-                hopX += 1.5;
+                leftX += 1.5;
+                rightX += 1.5;
                 Microsoft.Office.Interop.Visio.Shape colorShape;
-                colorShape = currPage.DrawRectangle(lopX, lopY, hopX, hopY);
+                colorShape = currPage.DrawRectangle(leftX, bottomY, rightX, topY);
                 colorShape.get_CellsU("FillForegnd").FormulaU = (string)legendHash[legend];
-                lopX -= 1.5;
-                hopX -= 1.5;
-                lopY += 0.3;
-                hopY += 0.3;
+                leftX -= 1.5;
+                rightX -= 1.5;
+                bottomY += 0.3;
+                topY += 0.3;
             }
-            // Once the loop ends, lopY and hopY point one row above the last entry, so the caption
+            // Once the loop ends, bottomY and topY point one row above the last entry, so the caption
             // box sits on top of the legend. With no legend entries it sits at the bottom row.
-            newShape = currPage.DrawRectangle(lopX, lopY, hopX, hopY);
+            newShape = currPage.DrawRectangle(leftX, bottomY, rightX, topY);
             newShape.Text = Global.GetResourceString("LegendText");
             newShape.get_CellsU("LinePattern").FormulaU = "1";
             newShape.get_CellsSRC((short)VisSectionIndices.visSectionCharacter, 0, (short)VisCellIndices.visCharacterSize).FormulaU = "10 pt";
@@ -1096,11 +1096,11 @@ namespace VisioManager
             Microsoft.Office.Interop.Visio.Shape pageLabel = currPage.DrawRectangle(2.5, 10.5, 6.0, 10.5);
             pageLabel.Text = Global.GetResourceString("LabelPage");
             pageLabel.LineStyle = "Text Only";
-            Characters chCharr = pageLabel.Characters;
+            Characters characters = pageLabel.Characters;
             // Only the first 28 characters of the label text are made bold.
-            chCharr.Begin = 0;
-            chCharr.End = 28;
-            chCharr.set_CharProps((short)VisCellIndices.visCharacterStyle, (short)VisCellVals.visBold);
+            characters.Begin = 0;
+            characters.End = 28;
+            characters.set_CharProps((short)VisCellIndices.visCharacterStyle, (short)VisCellVals.visBold);
         }
 
         /// <summary>
@@ -1183,7 +1183,7 @@ namespace VisioManager
             if (vsoShape == null)
                 return;
 
-            bool sectionExist = Convert.ToBoolean(vsoShape.get_SectionExists((short)propSection, 0), System.Globalization.CultureInfo.CurrentCulture);
+            bool sectionExist = Convert.ToBoolean(vsoShape.get_SectionExists(propSection, 0), System.Globalization.CultureInfo.CurrentCulture);
             try
             {
                 string prefix = string.Empty;
@@ -1201,10 +1201,10 @@ namespace VisioManager
                 string section = prefix + propName;
                 string sectionVal = section + ".Value";
                 if (!sectionExist)
-                    vsoShape.AddSection((short)propSection);
+                    vsoShape.AddSection(propSection);
 
                 if (!Convert.ToBoolean(vsoShape.get_CellExistsU(section, 0), System.Globalization.CultureInfo.CurrentCulture))
-                    vsoShape.AddNamedRow((short)propSection, propName, 0);
+                    vsoShape.AddNamedRow(propSection, propName, 0);
 
                 // The value is written as a quoted string formula. GetShapeProperty removes these
                 // quotes when reading it back.

@@ -276,7 +276,7 @@ namespace VisioManager
             string rackName = string.Empty;
             bool rackVirtualizable = false;
             bool rackAnalyzeError = false;           
-            Array serverRowID;
+            Array serverRowData;
             Global.ThreadStop state = Global.ThreadStop.ERROR;
             ArrayList serverCollection = new ArrayList(); 
 
@@ -321,9 +321,9 @@ namespace VisioManager
 
                 foreach (int rowID in rowIDs)
                 {
-                    serverRowID = ServerDR.GetRowData(rowID);
+                    serverRowData = ServerDR.GetRowData(rowID);
                     // The first column of the row data is taken as the server name.
-                    string serverName = serverRowID.GetValue(0).ToString();
+                    string serverName = serverRowData.GetValue(0).ToString();
 
                     // With WMI, each server is queried and written back at once. With SCOM, names
                     // are only collected here and processed in one batch after the loop.
@@ -609,24 +609,23 @@ namespace VisioManager
         {
             string retVal = string.Empty;
             
-            DataTable ServerList = new DataTable();
-            ServerList.Locale = CultureInfo.CurrentCulture;
-            ServerList.Columns.Add("ServerName", System.Type.GetType("System.String"));
-            ServerList.Columns.Add("IPAddress", System.Type.GetType("System.String"));
-            ServerList.Columns.Add("OperatingSystem", System.Type.GetType("System.String"));
-            ServerList.Columns.Add("TotalPhysicalMemory", System.Type.GetType("System.String"));
-            ServerList.Columns.Add("Processor", System.Type.GetType("System.String"));
-            ServerList.Columns.Add("CPUUsage", System.Type.GetType("System.String"));
-            ServerList.Columns.Add("AvailableMemory", System.Type.GetType("System.String"));
-            ServerList.Columns.Add("IsVirtualMachine", System.Type.GetType("System.String"));
-            ServerList.Columns.Add("ServicePack", System.Type.GetType("System.String"));
-            ServerList.Columns.Add("NetUsage", System.Type.GetType("System.String"));
+            DataTable serverDetails = new DataTable();
+            serverDetails.Locale = CultureInfo.CurrentCulture;
+            serverDetails.Columns.Add("ServerName", System.Type.GetType("System.String"));
+            serverDetails.Columns.Add("IPAddress", System.Type.GetType("System.String"));
+            serverDetails.Columns.Add("OperatingSystem", System.Type.GetType("System.String"));
+            serverDetails.Columns.Add("TotalPhysicalMemory", System.Type.GetType("System.String"));
+            serverDetails.Columns.Add("Processor", System.Type.GetType("System.String"));
+            serverDetails.Columns.Add("CPUUsage", System.Type.GetType("System.String"));
+            serverDetails.Columns.Add("AvailableMemory", System.Type.GetType("System.String"));
+            serverDetails.Columns.Add("IsVirtualMachine", System.Type.GetType("System.String"));
+            serverDetails.Columns.Add("ServicePack", System.Type.GetType("System.String"));
+            serverDetails.Columns.Add("NetUsage", System.Type.GetType("System.String"));
 
-            DataRow x = null;
+            DataRow serverRow = null;
 
             //Connection to Management Server
             string managementServerName = Global.ServerName;
-            string[] serverArray = new string[3];
             ManagementGroup mg = null;
             
             try
@@ -657,23 +656,23 @@ namespace VisioManager
                 {
                     foreach (string serverName in serverList)
                     {
-                        x = ServerList.NewRow();
+                        serverRow = serverDetails.NewRow();
                         //Monitoring the Server
                         MonitoringObjectGenericCriteria computerCriteria = new MonitoringObjectGenericCriteria("DisplayName LIKE '%" + serverName.Replace("'", "''") + "%' AND FullName LIKE '%Computer%'");
                         ReadOnlyCollection<MonitoringObject> computerCollection = mg.GetMonitoringObjects(computerCriteria);
                         foreach (MonitoringObject mObject in computerCollection)
                         {
                             string serverNameInner = mObject.Name;
-                            string[] testArray = serverNameInner.Split('.');
-                            string sNameInner = string.Empty;
+                            string[] nameParts = serverNameInner.Split('.');
+                            string ipAddress = string.Empty;
                             string sVirtualMachine = string.Empty;
                             // The server name is written before the match test, so the row is
                             // found later even when no object matched.
-                            x["ServerName"] = serverName;
+                            serverRow["ServerName"] = serverName;
                             // The first label of the FQDN must equal the server name, ignoring
                             // case, and the object must have a health state. For example,
                             // "web1.corp.local" matches "web1".
-                            if (string.Compare(testArray[0], serverName, true, CultureInfo.CurrentCulture) == 0
+                            if (string.Compare(nameParts[0], serverName, true, CultureInfo.CurrentCulture) == 0
                                 && (mObject.HealthState != Microsoft.EnterpriseManagement.Configuration.HealthState.Uninitialized))
                             {
                                 ReadOnlyCollection<MonitoringClassProperty> mProps = mObject.GetMonitoringProperties();
@@ -682,21 +681,21 @@ namespace VisioManager
                                 {
                                     if (string.Compare(mProp.DisplayName, Global.GetResourceString("IPAddress"), true, CultureInfo.CurrentCulture) == 0)
                                     {
-                                        sNameInner = mObject.GetMonitoringPropertyValue(mProp).ToString();
-                                        if (sNameInner.Contains(","))
+                                        ipAddress = mObject.GetMonitoringPropertyValue(mProp).ToString();
+                                        if (ipAddress.Contains(","))
                                         {
-                                            x["IPAddress"] = sNameInner.Substring(0, sNameInner.IndexOf(','));
+                                            serverRow["IPAddress"] = ipAddress.Substring(0, ipAddress.IndexOf(','));
                                         }
                                         else
                                         {
-                                            x["IPAddress"] = sNameInner;
+                                            serverRow["IPAddress"] = ipAddress;
                                         }
                                         foundItems++;
                                     }
                                     else if (string.Compare(mProp.DisplayName, Global.GetResourceString("VirtualMachine"), true, CultureInfo.CurrentCulture) == 0)
                                     {
                                         sVirtualMachine = mObject.GetMonitoringPropertyValue(mProp).ToString();
-                                        x["IsVirtualMachine"] = sVirtualMachine;
+                                        serverRow["IsVirtualMachine"] = sVirtualMachine;
                                         foundItems++;
                                     }
                                     // The loop stops as soon as both the IP and the
@@ -717,29 +716,29 @@ namespace VisioManager
                         foreach (MonitoringObject mObject in computerOSCollection)
                         {
                             string serverNameInner = mObject.Path;
-                            string[] testArray = serverNameInner.Split('.');
+                            string[] nameParts = serverNameInner.Split('.');
                             double cpuUsage = 0;
                             double memoryAvail = 0;
                             string tempProcessorTime = string.Empty;
-                            if (string.Compare(serverName, testArray[0], true, CultureInfo.CurrentCulture) == 0)
+                            if (string.Compare(serverName, nameParts[0], true, CultureInfo.CurrentCulture) == 0)
                             {
                                  ReadOnlyCollection<MonitoringClassProperty> mProps = mObject.GetMonitoringProperties();
                                  MonitoringPerformanceDataCriteria perfCriteria = new MonitoringPerformanceDataCriteria("CounterName = '" + Global.GetResourceString("AvailableMBytes") + "' OR CounterName='" + Global.GetResourceString("ProcessorTime") + "'");
                                  ReadOnlyCollection<MonitoringPerformanceData> perfData = mObject.GetMonitoringPerformanceData(perfCriteria);
 
                                  sVersion = mObject.DisplayName;
-                                 x["OperatingSystem"] = sVersion;
+                                 serverRow["OperatingSystem"] = sVersion;
                                  foreach (MonitoringClassProperty mProp in mProps)
                                  {
                                      int foundItems =0;
                                      if (string.Compare(mProp.DisplayName, Global.GetResourceString("PhysicalMemory"), true, CultureInfo.CurrentCulture) == 0)
                                      {
-                                         x["TotalPhysicalMemory"] = (mObject.GetMonitoringPropertyValue(mProp)).ToString();
+                                         serverRow["TotalPhysicalMemory"] = (mObject.GetMonitoringPropertyValue(mProp)).ToString();
                                          foundItems++;
                                      }
                                      else if (string.Compare(mProp.DisplayName, Global.GetResourceString("CSDVersion"), true, CultureInfo.CurrentCulture) == 0)
                                      {
-                                         x["ServicePack"] = (mObject.GetMonitoringPropertyValue(mProp)).ToString();
+                                         serverRow["ServicePack"] = (mObject.GetMonitoringPropertyValue(mProp)).ToString();
                                          foundItems++;
                                      }
                                      if (foundItems == 2)
@@ -786,7 +785,7 @@ namespace VisioManager
                                          }
                                          if (cpuValue != -1)
                                          {
-                                             x["CPUUsage"] = cpuValue;
+                                             serverRow["CPUUsage"] = cpuValue;
                                          }
                                      }
                                      else if (string.Compare(mData.CounterName, Global.GetResourceString("AvailableMBytes"), true, CultureInfo.CurrentCulture) == 0)
@@ -814,7 +813,7 @@ namespace VisioManager
 
                                          if (memValue != -1)
                                          {
-                                             x["AvailableMemory"] = memValue;
+                                             serverRow["AvailableMemory"] = memValue;
                                          }
                                      }
                                  }
@@ -824,7 +823,7 @@ namespace VisioManager
                         // computer's path. The filter text comes from resources.
                         MonitoringObjectGenericCriteria bmCriteria = new MonitoringObjectGenericCriteria("(FullName LIKE '%" + GlobalResource.Processor + "%' OR FullName LIKE '%" + GlobalResource.NetworkAdapter + "%')AND (Path LIKE '" + serverName.Replace("'", "''") + "%')");
                         ReadOnlyCollection<MonitoringObject> bmCollection = mg.GetMonitoringObjects(bmCriteria);
-                        string testVal = string.Empty;
+                        string deviceName = string.Empty;
                         int netUsage = 0;
 
                         foreach (MonitoringObject mObject in bmCollection)
@@ -838,16 +837,16 @@ namespace VisioManager
                                     {
                                         if (string.Compare(mProp.DisplayName, Global.GetResourceString("DeviceName"), true, CultureInfo.CurrentCulture) == 0)
                                         {
-                                            testVal = string.Format(CultureInfo.CurrentCulture, "{0}", mObject.GetMonitoringPropertyValue(mProp));
+                                            deviceName = string.Format(CultureInfo.CurrentCulture, "{0}", mObject.GetMonitoringPropertyValue(mProp));
                                             break;
                                         }
                                     }
                                 }
-                                // testVal is declared per server, not per object, so a device name
+                                // deviceName is declared per server, not per object, so a device name
                                 // found on one processor object is still present for later ones.
-                                if (!string.IsNullOrEmpty(testVal))
+                                if (!string.IsNullOrEmpty(deviceName))
                                 {
-                                    x["Processor"] = testVal;
+                                    serverRow["Processor"] = deviceName;
                                 }
 
                             }
@@ -886,9 +885,9 @@ namespace VisioManager
                             // The total is divided by 1000 using integer division. For example,
                             // 4100 gives 4. A zero total leaves NetUsage as DBNull, which later
                             // shows as NA.
-                            x["NetUsage"] = netUsage / 1000;
+                            serverRow["NetUsage"] = netUsage / 1000;
                         }
-                        ServerList.Rows.Add(x);
+                        serverDetails.Rows.Add(serverRow);
                     }
                 }
                 
@@ -905,10 +904,10 @@ namespace VisioManager
                         statusDlg.UpdateStatus(string.Empty);
                         statusDlg.UpdateStatus(string.Format(CultureInfo.CurrentCulture, Global.GetResourceString("StatusAnalyzeServerStart"), coloName, rackName, srvrName));
                     }
-                    if (ServerList != null && ServerList.Columns.Contains("ServerName"))
+                    if (serverDetails != null && serverDetails.Columns.Contains("ServerName"))
                     {
                         // A server name is used as a filter literal, with its quotes doubled.
-                        searchResults = ServerList.Select("ServerName = '" + srvrName.Replace("'", "''") + "'");
+                        searchResults = serverDetails.Select("ServerName = '" + srvrName.Replace("'", "''") + "'");
                     }
                     if (searchResults != null && searchResults.Length > 0)
                     {
@@ -916,7 +915,7 @@ namespace VisioManager
                         {
                             double cpuPerc = 0;
                             string isVirtual = null;
-                            if (ServerList.Columns.Contains("IsVirtualMachine") && searchItem["IsVirtualMachine"] != DBNull.Value)
+                            if (serverDetails.Columns.Contains("IsVirtualMachine") && searchItem["IsVirtualMachine"] != DBNull.Value)
                             {
                                 isVirtual = searchItem["IsVirtualMachine"].ToString();
                             }
@@ -927,7 +926,7 @@ namespace VisioManager
 
                                 // CPU is read from the first matching row. A missing CPU value
                                 // marks the server and the rack as errored.
-                                if (ServerList.Columns.Contains("CPUUsage") && searchResults[0]["CPUUsage"] != DBNull.Value)
+                                if (serverDetails.Columns.Contains("CPUUsage") && searchResults[0]["CPUUsage"] != DBNull.Value)
                                 {
                                     cpuPerc = Convert.ToDouble(searchResults[0]["CPUUsage"], CultureInfo.InvariantCulture);
                                     serverDataTable.Add(Global.ServerFieldCpuUsage, cpuPerc.ToString(CultureInfo.CurrentCulture) + "%");
@@ -950,7 +949,7 @@ namespace VisioManager
                                     rackAnalyzeError = true;
                                 }
 
-                                if (ServerList.Columns.Contains("AvailableMemory") && searchItem["AvailableMemory"] != DBNull.Value)
+                                if (serverDetails.Columns.Contains("AvailableMemory") && searchItem["AvailableMemory"] != DBNull.Value)
                                 {
                                     serverDataTable.Add(Global.ServerFieldAvailMem, (Convert.ToInt32(searchItem["AvailableMemory"], CultureInfo.CurrentCulture).ToString(CultureInfo.CurrentCulture)));
                                 }
@@ -958,12 +957,12 @@ namespace VisioManager
                                 {
                                     serverDataTable.Add(Global.ServerFieldAvailMem, Global.NA);
                                 }
-                                serverDataTable.Add(Global.ServerFieldIPAdress, (ServerList.Columns.Contains("IPAddress") ? GetDBValue(searchItem["IPAddress"].ToString()) : Global.NA));
-                                serverDataTable.Add(Global.ServerFieldOperatingSystem, GetDBValue((ServerList.Columns.Contains("OperatingSystem") ? searchItem["OperatingSystem"] : Global.NA) + " " + (ServerList.Columns.Contains("ServicePack") ? searchItem["ServicePack"] : "")));
-                                serverDataTable.Add(Global.ServerFieldTotalMem, (ServerList.Columns.Contains("TotalPhysicalMemory") ? GetDBValue(searchItem["TotalPhysicalMemory"].ToString()) : Global.NA));
-                                serverDataTable.Add(Global.ServerFieldProcessor, (ServerList.Columns.Contains("Processor") ? GetDBValue(searchItem["Processor"].ToString()) : Global.NA));
+                                serverDataTable.Add(Global.ServerFieldIPAdress, (serverDetails.Columns.Contains("IPAddress") ? GetDBValue(searchItem["IPAddress"].ToString()) : Global.NA));
+                                serverDataTable.Add(Global.ServerFieldOperatingSystem, GetDBValue((serverDetails.Columns.Contains("OperatingSystem") ? searchItem["OperatingSystem"] : Global.NA) + " " + (serverDetails.Columns.Contains("ServicePack") ? searchItem["ServicePack"] : "")));
+                                serverDataTable.Add(Global.ServerFieldTotalMem, (serverDetails.Columns.Contains("TotalPhysicalMemory") ? GetDBValue(searchItem["TotalPhysicalMemory"].ToString()) : Global.NA));
+                                serverDataTable.Add(Global.ServerFieldProcessor, (serverDetails.Columns.Contains("Processor") ? GetDBValue(searchItem["Processor"].ToString()) : Global.NA));
                                 serverDataTable.Add(Global.ServerFieldIsVirtual, isVirtual);
-                                serverDataTable.Add(Global.ServerFieldNetworkUsage, (ServerList.Columns.Contains("NetUsage") ? GetDBValue(searchItem["NetUsage"].ToString()) : Global.NA));
+                                serverDataTable.Add(Global.ServerFieldNetworkUsage, (serverDetails.Columns.Contains("NetUsage") ? GetDBValue(searchItem["NetUsage"].ToString()) : Global.NA));
                                 
                             // Only the first matching row is used. A second Add of the same field
                             // to the Hashtable would throw.
@@ -1081,15 +1080,14 @@ namespace VisioManager
                 // Check if it is a Colo Rack
                 if (null != visioShape.Master && string.Compare(visioShape.Master.NameU, "ColoRack") == 0)
                 {
-                    // The number 242 is passed through to UpdateShapeProperty as given.
-                    Document.UpdateShapeProperty(visioShape, 242, "RackVirtualizable", propValue);
+                    Document.UpdateShapeProperty(visioShape, (short)Visio.VisSectionIndices.visSectionUser, "RackVirtualizable", propValue);
                 }
 
                 // Check if it is a detail Rack
                 if (null != visioShape.Master && string.Compare(visioShape.Master.NameU, "Rack") == 0)
                 {
                     Microsoft.Office.Interop.Visio.Shape coloRack = Document.GetColoRackFromDetailRack(visioShape, visioDocument, RackDR);
-                    Document.UpdateShapeProperty(coloRack, 242, "RackVirtualizable", propValue);
+                    Document.UpdateShapeProperty(coloRack, (short)Visio.VisSectionIndices.visSectionUser, "RackVirtualizable", propValue);
                 }
             }
             catch (System.Threading.ThreadAbortException)

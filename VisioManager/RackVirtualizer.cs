@@ -60,7 +60,7 @@ namespace VisioManager
         /// </summary>
         public void VirtualizeRack()
         {
-            bool Virtulaized = false;
+            bool virtualized = false;
             try
             {
                 if (_rackDocument == null)
@@ -147,11 +147,11 @@ namespace VisioManager
                         {
                             if (string.Compare(Document.GetShapeProperty(selectedShape, "User.RackVirtualizable"), "1") == 0)
                             {
-                                Virtulaized = true;
+                                virtualized = true;
                                 ViewRackDetails(selectedShape, true);
                             }
                         }
-                        if (!Virtulaized)
+                        if (!virtualized)
                         {
                             MessageBox.Show(
                                 Global.GetResourceString("MessageRackNotAnalyzed"),
@@ -169,12 +169,12 @@ namespace VisioManager
                             // rebuilt from that shape.
                             if (pageShape.Master != null && string.Compare(pageShape.Master.NameU, "Rack") == 0 && string.Compare(Document.GetShapeProperty(pageShape, "User.VirtualRack"), "FALSE") == 0)
                             {
-                                Virtulaized = true;
+                                virtualized = true;
                                 ViewRackDetails(Document.GetColoRackFromDetailRack(pageShape, visioDocument, RackDR), true);
                             }
                         }
 
-                        if (!Virtulaized)
+                        if (!virtualized)
                         {
                             MessageBox.Show(
                                 Global.GetResourceString("MessageNoRackFoundVirtualize"),
@@ -208,7 +208,7 @@ namespace VisioManager
             string strRackName = string.Empty;
             Shape rackShape = null;
             Shape serverShape = null;
-            Shape rackLabelShape = null;
+            Shape virtualRackShape = null;
 
             try
             {
@@ -370,8 +370,8 @@ namespace VisioManager
                     {
                         // The after-consolidation copy links to the same rack row, is placed to
                         // the right, and is marked VirtualRack TRUE.
-                        rackLabelShape = detailPage.DropLinked(stencilMasterRack, 5.625, 1.0, RackDR.ID, shapeID, true);
-                        Document.UpdateShapeProperty(rackLabelShape, (short)VisSectionIndices.visSectionUser, "VirtualRack", "TRUE");
+                        virtualRackShape = detailPage.DropLinked(stencilMasterRack, 5.625, 1.0, RackDR.ID, shapeID, true);
+                        Document.UpdateShapeProperty(virtualRackShape, (short)VisSectionIndices.visSectionUser, "VirtualRack", "TRUE");
 
                         AddLabel(detailPage, "AfterRackLabel", Global.GetResourceString("LabelAfterVirtualize"), 4.5, 10.0, 7.0, 10.0);
                     }
@@ -384,8 +384,8 @@ namespace VisioManager
                     "[" + ServerDR.DataColumns[Global.ServerFieldColoName].Name + "] = '" + criteriaColoName + "' AND [" + ServerDR.DataColumns[Global.ServerFieldRackName].Name + "] = '" + criteriaRackName + "'");
 
                 ArrayList dataArray = new ArrayList();
-                string strCPU;
-                double cpu;
+                string strUCount;
+                double uCount;
                 double doubleValue;
                 string cpuUsage;
                 int intCPU;
@@ -431,11 +431,11 @@ namespace VisioManager
                     // Delete at the end of the loop.
                     if (!isOverflow)
                     {
-                        strCPU = Document.GetShapePropertyResult(serverShape, "Prop.UCount");
+                        strUCount = Document.GetShapePropertyResult(serverShape, "Prop.UCount");
                         serverUHeight = 0;
-                        if ((!String.IsNullOrEmpty(strCPU)) && double.TryParse(strCPU, out cpu))
+                        if ((!String.IsNullOrEmpty(strUCount)) && double.TryParse(strUCount, out uCount))
                         {
-                            doubleValue = Convert.ToDouble(strCPU, CultureInfo.CurrentCulture);
+                            doubleValue = Convert.ToDouble(strUCount, CultureInfo.CurrentCulture);
                             // Prop.UCount is in rack units, and each unit takes two
                             // connection-point rows on the rack. So 2U gives serverUHeight 4, and
                             // 1.5U gives 3.
@@ -559,11 +559,11 @@ namespace VisioManager
                             if (!isOverflow)
                             {
                                 UpdateServerVirtualizableProp(serverShapeVirtual);
-                                cpuUsage = Document.GetShapePropertyResult(serverShapeVirtual, "Prop.UCount");
+                                strUCount = Document.GetShapePropertyResult(serverShapeVirtual, "Prop.UCount");
                                 serverUHeight = 0;
-                                if (!String.IsNullOrEmpty(cpuUsage))
+                                if (!String.IsNullOrEmpty(strUCount))
                                 {
-                                    doubleValue = Convert.ToDouble(cpuUsage, CultureInfo.CurrentCulture);
+                                    doubleValue = Convert.ToDouble(strUCount, CultureInfo.CurrentCulture);
                                     serverUHeight = Convert.ToInt16(doubleValue * 2, CultureInfo.CurrentCulture);
                                 }
 
@@ -582,7 +582,7 @@ namespace VisioManager
                                 {
                                     // Consolidated servers glue to the second, right-hand rack and
                                     // not to the original one.
-                                    ConnectServerWithRack(serverShapeVirtual, rackLabelShape, rackUUsed);
+                                    ConnectServerWithRack(serverShapeVirtual, virtualRackShape, rackUUsed);
                                 }
 
                                 rackUUsed += serverUHeight;
@@ -632,11 +632,11 @@ namespace VisioManager
                             {
                                 UpdateServerVirtualizableProp(serverShapeVirtual);
 
-                                cpuUsage = Document.GetShapePropertyResult(serverShapeVirtual, "Prop.UCount");
+                                strUCount = Document.GetShapePropertyResult(serverShapeVirtual, "Prop.UCount");
                                 serverUHeight = 0;
-                                if (!String.IsNullOrEmpty(cpuUsage))
+                                if (!String.IsNullOrEmpty(strUCount))
                                 {
-                                    doubleValue = Convert.ToDouble(cpuUsage, CultureInfo.CurrentCulture);
+                                    doubleValue = Convert.ToDouble(strUCount, CultureInfo.CurrentCulture);
                                     serverUHeight = Convert.ToInt16(doubleValue * 2, CultureInfo.CurrentCulture);
                                 }
 
@@ -653,7 +653,7 @@ namespace VisioManager
                                 }
                                 else
                                 {
-                                    ConnectServerWithRack(serverShapeVirtual, rackLabelShape, rackUUsed);
+                                    ConnectServerWithRack(serverShapeVirtual, virtualRackShape, rackUUsed);
                                 }
                                 rackUUsed += serverUHeight;
 
@@ -667,7 +667,7 @@ namespace VisioManager
                                 serverShapeVirtual.Delete();
                             }
                         }
-                        AddSavedShape(detailPage, rackLabelShape, serverMainShape, intPwrSum.ToString(CultureInfo.CurrentCulture), intUSum.ToString(CultureInfo.CurrentCulture));
+                        AddSavedShape(detailPage, virtualRackShape, serverMainShape, intPwrSum.ToString(CultureInfo.CurrentCulture), intUSum.ToString(CultureInfo.CurrentCulture));
                     }
                     else//No servers to consolidate
                     {
