@@ -10,7 +10,7 @@ using Visio = Microsoft.Office.Interop.Visio;
 namespace RackServer.Tests
 {
     /// <summary>
-    /// The add-in as Visio drives it (J1, J3, J4, J9–J11): a drawing from the template, Import Data through the wizard,
+    /// The add-in as Visio drives it: a drawing from the template, Import Data through the wizard,
     /// save, open, and the guards while a diagram is drawn.
     /// </summary>
     public class AddinTests

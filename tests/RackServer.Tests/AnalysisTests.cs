@@ -13,7 +13,7 @@ using Visio = Microsoft.Office.Interop.Visio;
 namespace RackServer.Tests
 {
     /// <summary>
-    /// Analyze (J6) as the example host drives it: the toolbar, the menu and the rack's shape action, with the WMI and
+    /// Analyze as the example host drives it: the toolbar, the menu and the rack's shape action, with the WMI and
     /// the Operations Manager stand-ins; the status window and its Cancel. Analysis.xlsx holds colo Lab: R1 five
     /// servers of this machine, R2 the unknown "ghost", R3 the servers of the Operations Manager data file and "web09".
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace RackServer.Tests
 {
     /// <summary>
-    /// The configuration dialog (J2) shown without a modal loop, filled and confirmed as a user would.
+    /// The configuration dialog shown without a modal loop, filled and confirmed as a user would.
     /// </summary>
     public class ConfigTests : IDisposable
     {

@@ -8,7 +8,7 @@ using static RackServer.Tests.AnalysisTests;
 namespace RackServer.Tests
 {
     /// <summary>
-    /// Virtualize (J7) and View Rack Details (J8) as the example host drives them, on the racks of Analysis.xlsx
+    /// Virtualize and View Rack Details as the example host drives them, on the racks of Analysis.xlsx
     /// (R1: localhost 500 W 1U, this machine 400 W 2U, LOCALHOST 300 W 1U, LocalHost 200 W 2U, localHost 100 W 1U).
     /// </summary>
     public class VirtualizeTests : IDisposable

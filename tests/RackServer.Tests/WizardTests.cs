@@ -12,7 +12,7 @@ using Xunit;
 namespace RackServer.Tests
 {
     /// <summary>
-    /// The import wizard (J3, J4) as a user goes through it: BaseWizardForm shown without a modal loop, its pages'
+    /// The import wizard as a user goes through it: BaseWizardForm shown without a modal loop, its pages'
     /// controls found by name, its buttons clicked.
     /// </summary>
     public class WizardTests : IDisposable
