@@ -589,7 +589,7 @@ namespace VisioManager
                             // the application treat it as an add-in document. It is cleared once
                             // the wrapper for it is obtained, or when the template can't be opened.
                             Global.InternalDocOpen = true;
-                            currDoc = ((Microsoft.Office.Interop.Visio.Application)Global.VisioApp).Documents.AddEx(Global.RackServerTemplate, Microsoft.Office.Interop.Visio.VisMeasurementSystem.visMSUS, 0, 0);
+                            currDoc = Global.VisioApp.Documents.AddEx(Global.RackServerTemplate, Microsoft.Office.Interop.Visio.VisMeasurementSystem.visMSUS, 0, 0);
                             break;
                         }
                         catch (System.Runtime.InteropServices.COMException)
@@ -737,7 +737,7 @@ namespace VisioManager
                 Microsoft.Office.Interop.Visio.Master rackMaster;
                 try
                 {
-                    rackMaster = ((Microsoft.Office.Interop.Visio.Document)((Microsoft.Office.Interop.Visio.Application)Global.VisioApp).Documents[Global.RackServerStencil]).Masters.get_ItemU("ColoRack");
+                    rackMaster = Global.VisioApp.Documents[Global.RackServerStencil].Masters.get_ItemU("ColoRack");
                 }
                 catch (System.Runtime.InteropServices.COMException)
                 {
@@ -1057,7 +1057,7 @@ namespace VisioManager
                         m_statusWindow.FormToShow = statusDlg;
                         // The pane is docked only to a drawing window that shows this document. If
                         // no such window exists, the wrapper is returned without ever being shown.
-                        foreach (Microsoft.Office.Interop.Visio.Window win in ((Microsoft.Office.Interop.Visio.Application)Global.VisioApp).Windows)
+                        foreach (Microsoft.Office.Interop.Visio.Window win in Global.VisioApp.Windows)
                         {
                             if (win.Type == (short)Microsoft.Office.Interop.Visio.VisWinTypes.visDrawing &&
                                 win.Document == visioDocument)

@@ -485,26 +485,19 @@ namespace VisioManager
             ArrayList queryArr = new ArrayList();
 
             errMsg = string.Empty;
-            WmiManager cmdObj = new WmiManager();
+            WmiManager wmiManager = new WmiManager();
 
             try
             {
-                string tempQuery = cmdObj.CreateWmiQuery("Win32_NetworkAdapterConfiguration", "IPEnabled = True", "IPAddress");
-                queryArr.Add(tempQuery);
-                tempQuery = cmdObj.CreateWmiQuery("Win32_OperatingSystem", string.Empty, "Caption", "CSDVersion", "FreePhysicalMemory");
-                queryArr.Add(tempQuery);
-                tempQuery = cmdObj.CreateWmiQuery("Win32_ComputerSystem", string.Empty, "TotalPhysicalMemory");
-                queryArr.Add(tempQuery);
-                tempQuery = cmdObj.CreateWmiQuery("Win32_Processor", string.Empty, "Name");
-                queryArr.Add(tempQuery);
+                queryArr.Add(wmiManager.CreateWmiQuery("Win32_NetworkAdapterConfiguration", "IPEnabled = True", "IPAddress"));
+                queryArr.Add(wmiManager.CreateWmiQuery("Win32_OperatingSystem", string.Empty, "Caption", "CSDVersion", "FreePhysicalMemory"));
+                queryArr.Add(wmiManager.CreateWmiQuery("Win32_ComputerSystem", string.Empty, "TotalPhysicalMemory"));
+                queryArr.Add(wmiManager.CreateWmiQuery("Win32_Processor", string.Empty, "Name"));
                 // The _Total instance gives one overall processor load figure rather than one per
                 // core.
-                tempQuery = cmdObj.CreateWmiQuery("Win32_PerfFormattedData_PerfOS_Processor", "Name = '_Total'", "PercentProcessorTime");
-                queryArr.Add(tempQuery);
-                tempQuery = cmdObj.CreateWmiQuery("Win32_BaseBoard", string.Empty, "Manufacturer");
-                queryArr.Add(tempQuery);
-                tempQuery = cmdObj.CreateWmiQuery("Win32_PerfFormattedData_Tcpip_NetworkInterface", string.Empty, "BytesTotalPersec");
-                queryArr.Add(tempQuery);
+                queryArr.Add(wmiManager.CreateWmiQuery("Win32_PerfFormattedData_PerfOS_Processor", "Name = '_Total'", "PercentProcessorTime"));
+                queryArr.Add(wmiManager.CreateWmiQuery("Win32_BaseBoard", string.Empty, "Manufacturer"));
+                queryArr.Add(wmiManager.CreateWmiQuery("Win32_PerfFormattedData_Tcpip_NetworkInterface", string.Empty, "BytesTotalPersec"));
 
                 // With Windows authentication, the current user's identity is used. Otherwise the
                 // stored user name and password are passed.
@@ -523,7 +516,7 @@ namespace VisioManager
                     string cpuUsage = GetHashValue(result["PercentProcessorTime"]);
                     string manufacturer = GetHashValue(result["Manufacturer"]);
                     // Unlike retVal, this flag is the text written to the IsVirtual field.
-                    string Virtualizable = "False";
+                    string isVirtual = "False";
 
                     // The server counts as a virtualisation candidate when CPU is at or below the
                     // threshold and the baseboard maker is not the resource-named one. For
@@ -550,7 +543,7 @@ namespace VisioManager
                     if (string.Compare(manufacturer, Global.GetResourceString("MicrosoftCorporation"), true, CultureInfo.CurrentCulture) == 0)
                     {
                         retVal = "3";
-                        Virtualizable = "True";
+                        isVirtual = "True";
                     }
 
                     serverDataTable.Add(Global.ServerFieldIPAdress, GetIpAddress(result["IPAddress"]));
@@ -564,7 +557,7 @@ namespace VisioManager
                     serverDataTable.Add(Global.ServerFieldTotalMem, (Convert.ToInt64(GetHashValue(result["TotalPhysicalMemory"]),CultureInfo.CurrentCulture) / 1024));
                     serverDataTable.Add(Global.ServerFieldAvailMem, GetHashValue(result["FreePhysicalMemory"]));
                     serverDataTable.Add(Global.ServerFieldProcessor, GetHashValue(result["Name"]));
-                    serverDataTable.Add(Global.ServerFieldIsVirtual, Virtualizable);
+                    serverDataTable.Add(Global.ServerFieldIsVirtual, isVirtual);
                     serverDataTable.Add(Global.ServerFieldNetworkUsage, GetNetUsageValue(result["BytesTotalPersec"]));
                 }
                 else
@@ -821,12 +814,12 @@ namespace VisioManager
                         }
                         // One query fetches both processor and network-adapter objects under this
                         // computer's path. The filter text comes from resources.
-                        MonitoringObjectGenericCriteria bmCriteria = new MonitoringObjectGenericCriteria("(FullName LIKE '%" + GlobalResource.Processor + "%' OR FullName LIKE '%" + GlobalResource.NetworkAdapter + "%')AND (Path LIKE '" + serverName.Replace("'", "''") + "%')");
-                        ReadOnlyCollection<MonitoringObject> bmCollection = mg.GetMonitoringObjects(bmCriteria);
+                        MonitoringObjectGenericCriteria deviceCriteria = new MonitoringObjectGenericCriteria("(FullName LIKE '%" + GlobalResource.Processor + "%' OR FullName LIKE '%" + GlobalResource.NetworkAdapter + "%')AND (Path LIKE '" + serverName.Replace("'", "''") + "%')");
+                        ReadOnlyCollection<MonitoringObject> deviceCollection = mg.GetMonitoringObjects(deviceCriteria);
                         string deviceName = string.Empty;
                         int netUsage = 0;
 
-                        foreach (MonitoringObject mObject in bmCollection)
+                        foreach (MonitoringObject mObject in deviceCollection)
                         {
                             if (mObject.FullName.Contains(Global.GetResourceString("Processor")))
                             {

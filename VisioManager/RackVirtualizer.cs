@@ -539,9 +539,9 @@ namespace VisioManager
                         // This is the number of hosts, rounded up. With 7 candidates and
                         // MaxServerConsolidate 3, it gives 7/3 = 2, plus 1 for the remainder, so 3
                         // hosts.
-                        int addServerRows = serverRows.Length / Global.MaxServerConsolidate;
+                        int hostCount = serverRows.Length / Global.MaxServerConsolidate;
                         if (serverRows.Length % Global.MaxServerConsolidate != 0)
-                            addServerRows++;
+                            hostCount++;
 
                         // The second rack is filled from row 0, so the count from the original
                         // rack is reset here.
@@ -552,7 +552,7 @@ namespace VisioManager
                         // Each host keeps its own row and absorbs up to MaxServerConsolidate - 1
                         // guests from the tail. With 7 rows and a maximum of 3: host 0 takes rows
                         // 6 and 5, host 1 takes rows 4 and 3, and host 2 takes none.
-                        for (int idx = 0; idx < addServerRows; idx++)
+                        for (int idx = 0; idx < hostCount; idx++)
                         {
                             int serverShapeID = Convert.ToInt32(serverRows[idx]["ServerRowID"], CultureInfo.CurrentCulture);
                             serverShapeVirtual = detailPage.DropLinked(stencilMasterServer, 0.0, 0.0, ServerDR.ID, serverShapeID, false);
