@@ -192,16 +192,16 @@ namespace UtilityManager
         {
             Shape sheet = document.DocumentSheet;
             string cellName = (section == (short)VisSectionIndices.visSectionProp ? "Prop." : "User.") + name;
-            if (sheet.get_SectionExists(section, 0) == 0)
+            if (sheet.get_SectionExists(section, (short)VisExistsFlags.visExistsAnywhere) == 0)
                 sheet.AddSection(section);
-            if (sheet.get_CellExistsU(cellName, 0) == 0)
+            if (sheet.get_CellExistsU(cellName, (short)VisExistsFlags.visExistsAnywhere) == 0)
                 sheet.AddNamedRow(section, name, 0);
             sheet.get_CellsU(cellName + ".Value").FormulaU = "\"" + value + "\"";
         }
 
         public static bool ShapePropertyExist(Shape shape, string propName)
         {
-            return shape.get_CellExistsU(propName, 0) != 0;
+            return shape.get_CellExistsU(propName, (short)VisExistsFlags.visExistsAnywhere) != 0;
         }
 
         /// <summary>

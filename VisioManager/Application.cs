@@ -69,7 +69,7 @@ namespace VisioManager
         private static bool IsAddinDrawing(Visio.Document visioDocument)
         {
             return visioDocument.Type == Visio.VisDocumentTypes.visTypeDrawing
-                && Convert.ToBoolean(visioDocument.DocumentSheet.get_CellExistsU("User.IsServerVirtualization", 0), CultureInfo.InvariantCulture);
+                && Convert.ToBoolean(visioDocument.DocumentSheet.get_CellExistsU("User.IsServerVirtualization", (short)Visio.VisExistsFlags.visExistsAnywhere), CultureInfo.InvariantCulture);
         }
 
         private static void Wrap(Visio.Document visioDocument)

@@ -1148,13 +1148,13 @@ namespace VisioManager
         {
             // Creates the User section and the PageType row only when they are missing, so calling
             // this again on the same page only overwrites the value.
-            bool propSecExists = Convert.ToBoolean(visioPage.PageSheet.get_SectionExists((short)VisSectionIndices.visSectionUser, 0), CultureInfo.InvariantCulture);
+            bool propSecExists = Convert.ToBoolean(visioPage.PageSheet.get_SectionExists((short)VisSectionIndices.visSectionUser, (short)VisExistsFlags.visExistsAnywhere), CultureInfo.InvariantCulture);
             try
             {
                 if (!propSecExists)
                     visioPage.PageSheet.AddSection((short)VisSectionIndices.visSectionUser);
 
-                if (!Convert.ToBoolean(visioPage.PageSheet.get_CellExistsU("User.PageType", 0), CultureInfo.InvariantCulture))
+                if (!Convert.ToBoolean(visioPage.PageSheet.get_CellExistsU("User.PageType", (short)VisExistsFlags.visExistsAnywhere), CultureInfo.InvariantCulture))
                     visioPage.PageSheet.AddNamedRow((short)VisSectionIndices.visSectionUser, "PageType", 0);
 
                 // The value is wrapped in double quotes so the ShapeSheet keeps it as a string
@@ -1183,7 +1183,7 @@ namespace VisioManager
             if (vsoShape == null)
                 return;
 
-            bool sectionExist = Convert.ToBoolean(vsoShape.get_SectionExists(propSection, 0), System.Globalization.CultureInfo.CurrentCulture);
+            bool sectionExist = Convert.ToBoolean(vsoShape.get_SectionExists(propSection, (short)VisExistsFlags.visExistsAnywhere), System.Globalization.CultureInfo.CurrentCulture);
             try
             {
                 string prefix = string.Empty;
@@ -1203,7 +1203,7 @@ namespace VisioManager
                 if (!sectionExist)
                     vsoShape.AddSection(propSection);
 
-                if (!Convert.ToBoolean(vsoShape.get_CellExistsU(section, 0), System.Globalization.CultureInfo.CurrentCulture))
+                if (!Convert.ToBoolean(vsoShape.get_CellExistsU(section, (short)VisExistsFlags.visExistsAnywhere), System.Globalization.CultureInfo.CurrentCulture))
                     vsoShape.AddNamedRow(propSection, propName, 0);
 
                 // The value is written as a quoted string formula. GetShapeProperty removes these
@@ -1234,7 +1234,7 @@ namespace VisioManager
             try
             {
                 string sectionVal = sectionProp + ".Value";
-                if (Convert.ToBoolean(vsoShape.get_CellExistsU(sectionProp, 0), System.Globalization.CultureInfo.CurrentCulture))
+                if (Convert.ToBoolean(vsoShape.get_CellExistsU(sectionProp, (short)VisExistsFlags.visExistsAnywhere), System.Globalization.CultureInfo.CurrentCulture))
                 {
                     // Returns the raw formula with the surrounding quotes trimmed, not the
                     // evaluated value. A property that does not exist gives an empty string.
@@ -1266,7 +1266,7 @@ namespace VisioManager
             try
             {
                 string sectionVal = sectionProp + ".Value";
-                if (Convert.ToBoolean(vsoShape.get_CellExistsU(sectionProp, 0), System.Globalization.CultureInfo.CurrentCulture))
+                if (Convert.ToBoolean(vsoShape.get_CellExistsU(sectionProp, (short)VisExistsFlags.visExistsAnywhere), System.Globalization.CultureInfo.CurrentCulture))
                 {
                     // Unlike GetShapeProperty, this returns the evaluated result, so it also works
                     // for cells that hold formulas rather than quoted literals.

@@ -71,7 +71,7 @@ namespace VisioManager
 
                 // A page without this cell has not been imported, so the user is told to import
                 // data first, and the run still ends as completed.
-                if (!Convert.ToBoolean(vPage.PageSheet.get_CellExistsU("User.PageType", 0)))
+                if (!Convert.ToBoolean(vPage.PageSheet.get_CellExistsU("User.PageType", (short)Visio.VisExistsFlags.visExistsAnywhere)))
                 {                   
                     MessageBox.Show(Global.GetResourceString("MessageImportData"), Global.GetResourceString("Exception_MsgBox_Caption"), MessageBoxButtons.OK, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1);
                     state = Global.ThreadStop.COMPLETED;
@@ -191,7 +191,7 @@ namespace VisioManager
                 {
                     foreach (Microsoft.Office.Interop.Visio.Page visioPage in visioDocument.Pages)
                     {
-                        if (Convert.ToBoolean(visioPage.PageSheet.get_CellExistsU("User.PageType", 0)))
+                        if (Convert.ToBoolean(visioPage.PageSheet.get_CellExistsU("User.PageType", (short)Visio.VisExistsFlags.visExistsAnywhere)))
                         {
                             string pageType = visioPage.PageSheet.CellsU["User.PageType"].FormulaU.Trim('"'); 
                             if (string.Compare(pageType, "Colo") == 0)
